@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+using Microsoft.TeamFoundation.WorkItemTracking.Client;
+
+namespace Fendetra.TeamSystem.Scrum.Common
+{
+    /// <summary>
+    /// A collection of SprintBackLogItem.
+    /// </summary>
+    public sealed class SprintBacklogItemCollection : CustomWorkItemCollection
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SprintBacklogItemCollection"/> class.
+        /// </summary>
+        public SprintBacklogItemCollection()
+        {
+            StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SprintBacklogItemCollection"/> class.
+        /// </summary>
+        /// <param name="project">The project.</param>
+        internal SprintBacklogItemCollection(Project project)
+            : base(project,
+            "Sprint Backlog Item",
+            String.Format(
+            CultureInfo.InvariantCulture,
+            "Select ID, Title from WorkItems where [System.TeamProject] = '{0}' and [System.WorkItemType] = 'Sprint Backlog Item'",
+            (project.Name ?? String.Empty).Replace("'", "''")))
+        {
+            StructureLog.DefaultLog.LogVerboseEnter();
+            this.Sort();
+            StructureLog.DefaultLog.LogVerboseExit();
+        }
+
+        /// <summary>
+        /// Wraps items that are already loaded without running a query.
+        /// </summary>
+        private SprintBacklogItemCollection(Project project, List<CustomWorkItem> sprintBacklogItems)
+           : base(project, "Sprint Backlog Item") 
+        {
+            sprintBacklogItems.ForEach(delegate(CustomWorkItem sprintBacklogItem)
+            {
+                this.Add(sprintBacklogItem);
+            });
+        }
+
+
+        /// <summary>
+        /// Adds a new Sprint to the collection.
+        /// </summary>
+        /// <returns></returns>
+        public Sprint Add()
+        {
+            StructureLog.DefaultLog.LogVerboseEnter();
+            // The new number is one more than the highest Number present, so gaps are not reused;
+            // an empty collection gives 1.
+            int nextSprintNum = this.GetNextIncrement();
+
+            // get the iteration path, the work item type name, the number and the
+            // title for the new sprint
+            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
+            // The iteration path is "<project>\Iteration" and the area path "\Sprint n"; for
+            // project P and number 3 these are "P\Iteration" and "\Sprint 3".
+            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
+            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
+            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, nextSprintNum);
+
+            // save
+            newSprintWorkItem.Save();
+            // now add the work item to the collection we already have
+            Sprint newSprint = (Sprint)this.AddToCollection(newSprintWorkItem);
+            // sort the collection
+            this.Sort();
+            StructureLog.DefaultLog.LogVerboseExit();
+            // return the new sprint
+            return newSprint;
+        }
+
+        /// <summary>
+        /// Gets the sprint by number.
+        /// </summary>
+        /// <param name="sprintNum">The sprint num.</param>
+        /// <returns></returns>
+        public Sprint GetByNumber(int sprintNum)
+        {
+            StructureLog.DefaultLog.LogVerboseEnterExit();
+            // Returns null when no sprint has that number.
+            return (Sprint)this.Find(delegate(CustomWorkItem sprint)
+            {
+                StructureLog.DefaultLog.LogVerboseEnterExit("Custom Find delegate for Sprint");
+                // Casts each entry to Sprint, so the collection must hold only Sprint instances
+                // for this to work.
+                return ((Sprint)sprint).Number == sprintNum;
+            });
+        }
+
+        /// <summary>
+        /// Adds the custom work item.
+        /// </summary>
+        /// <param name="workItem">The work item.</param>
+        /// <returns></returns>
+        protected override CustomWorkItem AddCustomWorkItem(WorkItem workItem)
+        {
+            StructureLog.DefaultLog.LogVerboseEnter();
+            // Each result row of the base query becomes a SprintBacklogItem and is appended here.
+            SprintBacklogItem dr = new SprintBacklogItem(this.Project, workItem);
+            this.Add(dr);
+            StructureLog.DefaultLog.LogVerboseExit();
+            return dr;
+        }
+
+        public SprintBacklogItem FindById(int id)
+        {
+            // Returns null when no item has that id.
+            return (SprintBacklogItem)Find(delegate(CustomWorkItem wi) { return wi.Id == id; });
+        }
+
+        /// <summary>
+        /// Sets the field values.
+        /// </summary>
+        /// <param name="workItem">The work item.</param>
+        /// <param name="fieldValues">The field values.</param>
+        protected override void SetFieldValues(WorkItem workItem, Object[] fieldValues)
+        {
+            // Writes no field values at all.
+            StructureLog.DefaultLog.LogVerboseEnter();
+            StructureLog.DefaultLog.LogVerboseExit();
+        }
+
+        /// <summary>
+        /// Gets the next increment.
+        /// </summary>
+        /// <returns></returns>
+        private int GetNextIncrement()
+        {
+            StructureLog.DefaultLog.LogVerboseEnter();
+            // what is the next number
+            int maxNum = 0;
+            this.ForEach(delegate(CustomWorkItem sprint)
+            {
+                // Keeps the running maximum; for numbers 2, 5 and 3 it ends at 5 and the method
+                // returns 6.
+                maxNum = maxNum < ((Sprint)sprint).Number ? ((Sprint)sprint).Number : maxNum;
+            });
+            StructureLog.DefaultLog.LogVerboseExit("Next Sprint number = ", (maxNum + 1).ToString(CultureInfo.InvariantCulture));
+            return ++maxNum;
+        }
+
+        /// <summary>
+        /// Does the sort.
+        /// </summary>
+        /// <returns></returns>
+        private static Comparison<CustomWorkItem> DoSort()
+        {
+            StructureLog.DefaultLog.LogVerboseEnterExit();
+            return delegate(CustomWorkItem x, CustomWorkItem y)
+            {
+                StructureLog.DefaultLog.LogVerboseEnterExit("Custom Comparison<Sprint> delegate");
+                return ((Sprint)x).Number.CompareTo(((Sprint)y).Number);
+            };
+        }
+
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Net;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.EventArgObjects;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
+using Fendetra.TeamSystem.SubscribedEventHandler.Services.Interfaces;
+using Microsoft.TeamFoundation.Client;
+
+namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
+{
+    class ServerConnectionService : IServerConnectionService, IActionProducer
+    {
+        public event EventHandler<ConnectionStateChangedEventArgs> ConnectedStateSet;
+        public event EventHandler<ActionEventArgs> Action;
+        public event EventHandler<ExceptionActionEventArgs> ExceptionAction;
+
+        private bool IsSubscribed
+        {
+            get { return this.Action != null; }
+        }
+
+        public Enums.ConnectionState ChangeConnectionState
+        {
+            set
+            {
+                if(this.ConnectedStateSet != null)
+                {
+                    this.ConnectedStateSet(this,new ConnectionStateChangedEventArgs(value));
+                }
+            }
+        }
+
+        public string GetServerUrl(bool useSSL, string server, int port)
+        {
+            return string.Format("{0}://{1}:{2}",(useSSL ? "https" : "http"), server, port);
+        }
+
+        public TeamFoundationServer ConnectToServer(string connectionString)
+        {
+            if(!HasValidConnectionString(connectionString))
+            {
+                return null;
+            }
+
+            TeamFoundationServer server;
+
+            // If the username/password specified for the TFS service account
+            if (!string.IsNullOrEmpty(Properties.Settings.Default.TFS_UserDomain))
+            {
+               NetworkCredential nc = new NetworkCredential(Properties.Settings.Default.TFS_UserName,
+                                                            Properties.Settings.Default.TFS_UserPassword,
+                                                            Properties.Settings.Default.TFS_UserDomain);
+                 
+               server = new TeamFoundationServer(connectionString,nc);
+            }
+            else
+            {
+                // Use the credentials of the EHService machine
+                server = TeamFoundationServerFactory.GetServer(connectionString);
+            }
+            
+            // The subscriber check is captured before connecting, so the catch follows the same
+            // path as the try.
+            bool hasSubscriber = IsSubscribed;
+            try
+            {
+                server.EnsureAuthenticated();
+                 
+                if (hasSubscriber)
+                {
+                    this.Action(this, new ActionEventArgs(string.Format("Connection to TFS '{0}' made", connectionString)));
+                }
+            }
+            catch (Exception ex)
+            {
+                server = null;
+                if (!hasSubscriber)
+                {
+                    throw;
+                }
+                
+                this.ExceptionAction(this,new ExceptionActionEventArgs(ex));
+            }
+
+            return server;
+        }
+
+        public bool IsValidConnectionDetails(string host, int port)
+        {
+            bool hasValaidConnectionDetails = true;
+            // The upper bound of 999999 is looser than the real TCP port range.
+            if (port <= 0 || port > 999999)
+            {
+                hasValaidConnectionDetails =  false;
+            }
+
+            if (string.IsNullOrEmpty(host))
+            {
+                hasValaidConnectionDetails = false;
+            }
+
+            return hasValaidConnectionDetails;
+        }
+
+        private static bool HasValidConnectionString(string connectionString)
+        {
+            return !string.IsNullOrEmpty(connectionString);
+        }
+    }
+}
