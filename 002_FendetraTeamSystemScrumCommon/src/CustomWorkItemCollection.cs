@@ -168,10 +168,9 @@ namespace Fendetra.TeamSystem.Scrum.Common
             wi.Open();
             wi.IterationPath = iterationPath;
 
-            // The loop repeats, one second apart, while IterationPath reads back as the requested
-            // path, reloading the item and assigning the path each time. It has no timeout, so it
-            // never returns if that condition stays true.
-            while (wi.IterationPath == iterationPath)
+            // The new node can take a moment to reach the work item store: until the path reads
+            // back as assigned, the loop waits a second, reloads the item and assigns it again.
+            while (wi.IterationPath != iterationPath)
             {
                 Thread.Sleep(1000);
                 wi = Project.WorkItemStore.GetWorkItem(wi.Uri);

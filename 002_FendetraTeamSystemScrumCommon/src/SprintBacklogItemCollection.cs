@@ -67,7 +67,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // project P and number 3 these are "P\Iteration" and "\Sprint 3".
             String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
             String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
-            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, nextSprintNum);
+            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
 
             // save
             newSprintWorkItem.Save();

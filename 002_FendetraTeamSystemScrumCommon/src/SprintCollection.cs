@@ -71,13 +71,23 @@ namespace Fendetra.TeamSystem.Scrum.Common
         }
 
         /// <summary>
-        /// Adding a sprint through this collection is not supported.
+        /// Adds the next sprint: a new Sprint work item numbered one more than the highest sprint,
+        /// with its classification node, added to this collection in order.
         /// </summary>
-        /// <returns>Always null.</returns>
+        /// <returns>The new sprint.</returns>
         public Sprint Add()
         {
             StructureLog.DefaultLog.LogVerboseEnter();
-            return null;
+            int nextSprintNum = this.GetNextIncrement();
+            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
+            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
+            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
+            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
+            newSprintWorkItem.Save();
+            Sprint newSprint = (Sprint)this.AddToCollection(newSprintWorkItem);
+            this.Sort();
+            StructureLog.DefaultLog.LogVerboseExit();
+            return newSprint;
         }
 
         /// <summary>
@@ -147,7 +157,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             StructureLog.DefaultLog.LogVerboseEnter();
             // set the values
-            workItem.Fields["Fendetra.TeamSystem.Scrum.SprintNumber"].Value = (Int32)fieldValues[0];
+            workItem.Fields[Constants.WitFields.SprintNumber].Value = (Int32)fieldValues[0];
             StructureLog.DefaultLog.LogVerboseExit();
         }
 
