@@ -209,7 +209,7 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
 
             // The number is stored as a string value, which is why the reader parses it back with
             // int.Parse.
-            regKey.SetValue("WorkItemChangedEvent", subscriptionId, RegistryValueKind.String);
+            regKey.SetValue("WorkItemChangedEvent", subscriptionId.ToString(), RegistryValueKind.String);
 
             //close key and hive
             regKey.Close();
