@@ -231,6 +231,7 @@ namespace Fendetra.TeamSystem.Scrum.SFTSConfigWSS
 
         private void checkApplyStatus()
         {
+            this.txtbox_TextChanged(this, EventArgs.Empty);
         }
     }
 }
