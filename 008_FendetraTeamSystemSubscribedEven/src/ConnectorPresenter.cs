@@ -1,7 +1,7 @@
 using System;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
-using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants;
+using Enums = Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants.Enums;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.Client;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services;

@@ -3,7 +3,7 @@ using System.Linq;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services;
-using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants;
+using Enums = Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants.Enums;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.EventArgObjects;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure;
 

@@ -2,7 +2,7 @@ using System;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services;
-using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants;
+using Enums = Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants.Enums;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.EventArgObjects;
 
 namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure;
-using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants;
+using Enums = Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants.Enums;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.EventArgObjects;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services.Interfaces;

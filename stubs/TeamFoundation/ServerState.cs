@@ -71,6 +71,12 @@ namespace Microsoft.TeamFoundation.Client
             return next;
         }
 
+        /// <summary>When the state was last written: the change date of items that have none of their own.</summary>
+        internal DateTime LastWriteTime
+        {
+            get { return File.GetLastWriteTime(path); }
+        }
+
         internal void Save()
         {
             document.Save(path);

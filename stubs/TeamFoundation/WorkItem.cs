@@ -104,7 +104,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
         public DateTime ChangedDate
         {
-            get { return (DateTime?)this["System.ChangedDate"] ?? DateTime.MinValue; }
+            get { return (DateTime?)this["System.ChangedDate"] ?? Store.State.LastWriteTime; }
         }
 
         /// <summary>A field's value by display name or reference name.</summary>

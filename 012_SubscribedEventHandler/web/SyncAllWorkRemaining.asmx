@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Fendetra.TeamSystem.SubscribedEventHandler.WebService.SyncAllWorkRemaining" %>
