@@ -10,7 +10,13 @@ fcgi_port=$((port + 1000))
 run="$root/run"
 web="$run/web"
 mkdir -p "$run/tfs" "$run/nginx"
-[ -f "$run/tfs/localhost.xml" ] || cp "$root/stubs/TeamFoundation/sample/localhost.xml" "$run/tfs/"
+if [ ! -f "$run/tfs/localhost.xml" ]; then
+  # The sample state, giving the account the web application runs as (MACHINE\user) project-level
+  # read and write permission on the sample project.
+  token='$PROJECT:vstfs:///Classification/TeamProject/6f1c2a8e-0b43-4d6f-9a55-0c7e1d2b3a01'
+  sed "s|<Identities>|<Identities>\n    <Identity account=\"$(hostname)\\\\$(id -un)\" sid=\"S-1-5-21-1000\"><Permission token=\"$token\" action=\"GENERIC_READ\" /><Permission token=\"$token\" action=\"GENERIC_WRITE\" /></Identity>|" \
+    "$root/stubs/TeamFoundation/sample/localhost.xml" > "$run/tfs/localhost.xml"
+fi
 rm -rf "$web"
 dotnet build "$root/012_SubscribedEventHandler" -o "$web/bin" -nologo -v q
 cp -r "$root/012_SubscribedEventHandler/web/." "$web/"

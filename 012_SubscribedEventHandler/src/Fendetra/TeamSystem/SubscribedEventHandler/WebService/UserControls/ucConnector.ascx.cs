@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Drawing;
 using Fendetra.TeamSystem.SubscribedEventHandler.WebUI.Helpers;
-using Fendetra.TeamSystem.SubscribedEventHandler.Presentation.Entities;
 using Fendetra.TeamSystem.SubscribedEventHandler.Presentation;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
 using Microsoft.TeamFoundation.Client;

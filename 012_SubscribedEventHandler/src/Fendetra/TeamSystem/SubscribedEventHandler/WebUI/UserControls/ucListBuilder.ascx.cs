@@ -228,6 +228,32 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebUI.UserControls
                 this.Remove(sender, e);
             }
         }
+
+        /// <summary>
+        /// Handles the Click event of the butMoveUp control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
+        protected void butMoveUp_Click(object sender, System.EventArgs e)
+        {
+            if (this.MoveUp != null)
+            {
+                this.MoveUp(sender, e);
+            }
+        }
+
+        /// <summary>
+        /// Handles the Click event of the butMoveDown control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
+        protected void butMoveDown_Click(object sender, System.EventArgs e)
+        {
+            if (this.MoveDown != null)
+            {
+                this.MoveDown(sender, e);
+            }
+        }
         #endregion     
     }
 }

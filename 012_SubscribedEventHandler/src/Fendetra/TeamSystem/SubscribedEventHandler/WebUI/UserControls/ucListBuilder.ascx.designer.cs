@@ -14,6 +14,10 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebUI.UserControls
 
         protected global::System.Web.UI.WebControls.Button butRemove;
 
+        protected global::System.Web.UI.WebControls.Button butMoveUp;
+
+        protected global::System.Web.UI.WebControls.Button butMoveDown;
+
         protected global::System.Web.UI.WebControls.HiddenField hdnProjectName;
     }
 }
