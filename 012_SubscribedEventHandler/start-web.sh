@@ -2,12 +2,13 @@
 # Builds the web application, lays it out in run/web (markup, web.config, bin/ with every assembly
 # and plug-in) and serves it on 127.0.0.1:PORT (default 8081) with nginx in front of
 # fastcgi-mono-server4, against the team server stand-in's state in run/tfs (the sample state
-# when there is none yet). The action log is run/EventHandler.log. Stops with Ctrl-C.
+# when there is none yet). The action log is run/EventHandler.log. Stops with Ctrl-C. RUN_DIR
+# puts run/ elsewhere.
 set -euo pipefail
 root="$(cd "$(dirname "$0")/.." && pwd)"
 port="${1:-8081}"
 fcgi_port=$((port + 1000))
-run="$root/run"
+run="${RUN_DIR:-$root/run}"
 web="$run/web"
 mkdir -p "$run/tfs" "$run/nginx"
 if [ ! -f "$run/tfs/localhost.xml" ]; then

@@ -1,0 +1,59 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Fendetra.TeamSystem.Tests
+{
+    [Collection("Web")]
+    public class ReportSlideShowTests
+    {
+        readonly WebHost host;
+
+        public ReportSlideShowTests(WebHost host)
+        {
+            this.host = host;
+        }
+
+        static string Shown(string page)
+        {
+            Match report = Regex.Match(page, "report-path\">([^<]*)<");
+            Match interval = Regex.Match(page, "\"interval\":(\\d+)");
+            return report.Success ? report.Groups[1].Value + " " + interval.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void EachReportOfEachProjectShowsInTurnForItsTimeAndTheShowWraps()
+        {
+            var browser = new Browser(host.BaseUrl);
+            const string page = "ReportSlideShow.aspx?Projects=Scrum,Legacy";
+            Assert.Equal("/Scrum/Sprint Burndown 10000", Shown(browser.Get(page)));
+            string[] next = { "/Scrum/Product Burndown 30000", "/Legacy/Sprint Burndown 10000", "/Legacy/Product Burndown 30000", "/Scrum/Sprint Burndown 10000" };
+            foreach (string expected in next)
+            {
+                Assert.Equal(expected, Shown(browser.Post(page, "__EVENTTARGET", "ReportPauseTimer")));
+            }
+        }
+
+        [Fact]
+        public void WithoutProjectsOrReportsNothingIsShown()
+        {
+            string withoutProjects = new Browser(host.BaseUrl).Get("ReportSlideShow.aspx");
+            Assert.Contains("No projects to show", withoutProjects);
+            Assert.Null(Shown(withoutProjects));
+
+            string list = Path.Combine(host.RunDirectory, "web", "ReportSlideShowList.xml");
+            string original = File.ReadAllText(list);
+            try
+            {
+                File.WriteAllText(list, "<Reports />");
+                string empty = new Browser(host.BaseUrl).Get("ReportSlideShow.aspx?Projects=Scrum");
+                Assert.DoesNotContain("No projects to show", empty);
+                Assert.Null(Shown(empty));
+            }
+            finally
+            {
+                File.WriteAllText(list, original);
+            }
+        }
+    }
+}
