@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Fendetra.TeamSystem.Tests
 {
-    [Collection("Registry")]
+    [Collection("Machine")]
     public class EventSubscriberTests
     {
         const string Key = @"SOFTWARE\Fendetra\Agile Software Development with Scrum\EventSubscriptions";

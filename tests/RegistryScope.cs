@@ -4,9 +4,9 @@ using Xunit;
 
 namespace Fendetra.TeamSystem.Tests
 {
-    /// <summary>Tests that write to Mono's registry run one at a time.</summary>
-    [CollectionDefinition("Registry", DisableParallelization = true)]
-    public class RegistryCollection
+    /// <summary>Tests that write to Mono's registry or use the web host run one at a time.</summary>
+    [CollectionDefinition("Machine", DisableParallelization = true)]
+    public class MachineCollection : ICollectionFixture<WebHost>
     {
     }
 

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Fendetra.TeamSystem.Tests
 {
-    [Collection("Web")]
+    [Collection("Machine")]
     public class ReportSlideShowTests
     {
         readonly WebHost host;

@@ -10,7 +10,7 @@ using Xunit;
 namespace Fendetra.TeamSystem.Tests
 {
     /// <summary>Drives frmMain through its own handlers (under Xvfb), answering its message boxes.</summary>
-    [Collection("Registry")]
+    [Collection("Machine")]
     public class SFTSConfigTests
     {
         const string SitePortKey = @"SOFTWARE\Fendetra\Agile Software Development with Scrum\Servers\8090";

@@ -18,6 +18,7 @@ namespace Fendetra.TeamSystem.Tests
     {
         public readonly string RunDirectory = Path.Combine(Path.GetTempPath(), "web-" + Path.GetRandomFileName());
         public readonly string BaseUrl;
+        public readonly int SharePointPort;
         private readonly Process process;
 
         public WebHost()
@@ -27,6 +28,7 @@ namespace Fendetra.TeamSystem.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             BaseUrl = "http://127.0.0.1:" + port + "/";
+            SharePointPort = port + 1;
             string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../012_SubscribedEventHandler/start-web.sh"));
             var start = new ProcessStartInfo("setsid", "bash \"" + script + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["RUN_DIR"] = RunDirectory;
@@ -60,11 +62,6 @@ namespace Fendetra.TeamSystem.Tests
             Process.Start("kill", "-- -" + process.Id).WaitForExit();
             process.WaitForExit(10000);
         }
-    }
-
-    [CollectionDefinition("Web")]
-    public class WebCollection : ICollectionFixture<WebHost>
-    {
     }
 
     /// <summary>A browser's part: cookies, and posting a form back with its hidden fields.</summary>
@@ -115,7 +112,12 @@ namespace Fendetra.TeamSystem.Tests
             {
                 LastResponse = (HttpWebResponse)e.Response;
             }
-            string page = new StreamReader(LastResponse.GetResponseStream()).ReadToEnd();
+            string page;
+            using (LastResponse)
+            using (var reader = new StreamReader(LastResponse.GetResponseStream()))
+            {
+                page = reader.ReadToEnd();
+            }
             hidden.Clear();
             foreach (Match input in Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>"))
             {

@@ -43,11 +43,11 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 				using(SPWeb web = SPControl.GetContextWeb(Context))
 				{
 					// The server-relative URL of a project site ends in the project name, so the
-					// last path segment is used; a root site ("/") gives lastSlash 0 and falls to
-					// the error branch.
+					// last path segment is used; a root site ("/") has no segment after its slash and
+					// falls to the error branch.
 					string projectUrl = web.ServerRelativeUrl;
 					int lastSlash = projectUrl.LastIndexOf('/');
-					if(lastSlash > 0)
+					if(lastSlash >= 0 && lastSlash < projectUrl.Length - 1)
 					{
 						projectUrl = projectUrl.Substring(lastSlash + 1); //Grab the project name only.
 
