@@ -11,6 +11,11 @@ namespace Microsoft.TeamFoundation.Client
     {
     }
 
+    /// <summary>Asks the user for credentials when the server refuses the current ones; the stand-in never refuses them.</summary>
+    public class UICredentialsProvider : ICredentialsProvider
+    {
+    }
+
     public class TeamFoundationServer
     {
         private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
