@@ -10,8 +10,6 @@ namespace Microsoft.TeamFoundation.Server
     public class NodeInfo
     {
         public string Uri { get; internal set; }
-        public string Name { get; internal set; }
-        public string Path { get; internal set; }
     }
 
     public interface ICommonStructureService
@@ -29,8 +27,6 @@ namespace Microsoft.TeamFoundation.Server
     public class Identity
     {
         public string Sid { get; internal set; }
-        public string AccountName { get; internal set; }
-        public string DisplayName { get; internal set; }
     }
 
     public interface IGroupSecurityService
@@ -103,12 +99,6 @@ namespace Microsoft.TeamFoundation.Server
             return "\\" + path.Trim('\\');
         }
 
-        private NodeInfo ToNodeInfo(XElement node)
-        {
-            string path = (string)node.Attribute("path");
-            return new NodeInfo { Uri = (string)node.Attribute("uri"), Path = path, Name = path.Substring(path.LastIndexOf('\\') + 1) };
-        }
-
         public NodeInfo GetNodeFromPath(string nodePath)
         {
             XElement node = server.State.Section("Nodes").Elements("Node")
@@ -117,7 +107,7 @@ namespace Microsoft.TeamFoundation.Server
             {
                 throw new ArgumentException("The classification node does not exist: " + nodePath);
             }
-            return ToNodeInfo(node);
+            return new NodeInfo { Uri = (string)node.Attribute("uri") };
         }
 
         public string CreateNode(string nodeName, string parentNodeUri)
@@ -160,12 +150,7 @@ namespace Microsoft.TeamFoundation.Server
             {
                 return null;
             }
-            return new Identity
-            {
-                Sid = (string)identity.Attribute("sid"),
-                AccountName = (string)identity.Attribute("account"),
-                DisplayName = (string)identity.Attribute("displayName") ?? (string)identity.Attribute("account"),
-            };
+            return new Identity { Sid = (string)identity.Attribute("sid") };
         }
 
         public bool[] IsPermitted(string objectId, string actionId, string[] sids)

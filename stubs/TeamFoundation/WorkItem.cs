@@ -67,11 +67,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             get { return Type.Store; }
         }
 
-        public Project Project
-        {
-            get { return Type.Project; }
-        }
-
         public FieldCollection Fields { get; private set; }
 
         public LinkCollection Links { get; private set; } = new LinkCollection(Enumerable.Empty<Link>());
@@ -94,12 +89,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         {
             get { return (string)this["System.IterationPath"]; }
             set { this["System.IterationPath"] = value; }
-        }
-
-        public string AreaPath
-        {
-            get { return (string)this["System.AreaPath"]; }
-            set { this["System.AreaPath"] = value; }
         }
 
         public DateTime ChangedDate
@@ -126,26 +115,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         public void Open()
         {
             IsOpen = true;
-        }
-
-        public void Close()
-        {
-            IsOpen = false;
-        }
-
-        /// <summary>Reads the item's saved values again, dropping unsaved changes.</summary>
-        public void Reset()
-        {
-            if (Id == 0)
-            {
-                return;
-            }
-            WorkItem saved = Store.GetWorkItem(Id);
-            values.Clear();
-            foreach (var pair in saved.values)
-            {
-                values[pair.Key] = pair.Value;
-            }
         }
 
         /// <summary>Checks the REQUIRED fields and the ALLOWEDVALUES (global lists included).</summary>
@@ -190,7 +159,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             if (element == null)
             {
                 Id = state.NextNumber(workItems);
-                element = new XElement("WorkItem", new XAttribute("id", Id), new XAttribute("type", Type.Name), new XAttribute("project", Project.Name));
+                element = new XElement("WorkItem", new XAttribute("id", Id), new XAttribute("type", Type.Name), new XAttribute("project", Type.Project.Name));
                 workItems.Add(element);
             }
             values["System.Id"] = Id;
@@ -213,23 +182,22 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
     public class Field
     {
         private readonly WorkItem workItem;
+        private readonly FieldDefinition definition;
 
         internal Field(WorkItem workItem, FieldDefinition definition)
         {
             this.workItem = workItem;
-            FieldDefinition = definition;
+            this.definition = definition;
         }
-
-        public FieldDefinition FieldDefinition { get; private set; }
 
         public string Name
         {
-            get { return FieldDefinition.Name; }
+            get { return definition.Name; }
         }
 
         public string ReferenceName
         {
-            get { return FieldDefinition.ReferenceName; }
+            get { return definition.ReferenceName; }
         }
 
         public object Value
@@ -252,11 +220,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         public Field this[string name]
         {
             get { return new Field(workItem, workItem.Type.FieldDefinitions[name]); }
-        }
-
-        public int Count
-        {
-            get { return workItem.Type.FieldDefinitions.Count; }
         }
 
         public bool Contains(string name)
@@ -326,16 +289,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         internal WorkItemCollection(List<WorkItem> items)
         {
             this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public WorkItem this[int index]
-        {
-            get { return items[index]; }
         }
 
         public IEnumerator<WorkItem> GetEnumerator()

@@ -154,16 +154,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             this.projects = projects;
         }
 
-        public int Count
-        {
-            get { return projects.Count; }
-        }
-
-        public Project this[int index]
-        {
-            get { return projects[index]; }
-        }
-
         public Project this[string projectName]
         {
             get
@@ -175,11 +165,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
                 }
                 return project;
             }
-        }
-
-        public bool Contains(string projectName)
-        {
-            return projects.Any(p => string.Equals(p.Name, projectName, StringComparison.OrdinalIgnoreCase));
         }
 
         public IEnumerator<Project> GetEnumerator()
@@ -231,11 +216,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
                 }
                 return type;
             }
-        }
-
-        public bool Contains(string typeName)
-        {
-            return Types.Any(t => string.Equals(t.Name, typeName, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Import(string definition)
@@ -412,11 +392,6 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         internal FieldDefinitionCollection(List<FieldDefinition> definitions)
         {
             this.definitions = definitions;
-        }
-
-        public int Count
-        {
-            get { return definitions.Count; }
         }
 
         /// <summary>Finds a field by display name or reference name; null when the type has none.</summary>
