@@ -66,7 +66,7 @@ http {
 }
 CONF
 cd "$run"
-export TFS_STANDIN_DIR="${TFS_STANDIN_DIR:-$run/tfs}"
+export TFS_STANDIN_DIR="${TFS_STANDIN_DIR:-$run/tfs}" MONO_IOMAP=all
 fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:$fcgi_port &
 fcgi=$!
 fastcgi-mono-server4 /applications=/:"$sharepoint" /socket=tcp:127.0.0.1:$sp_fcgi_port &

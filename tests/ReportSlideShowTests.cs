@@ -57,3 +57,38 @@ namespace Fendetra.TeamSystem.Tests
         }
     }
 }
+
+namespace Fendetra.TeamSystem.Tests
+{
+    using System.Linq;
+    using System.Net;
+    using System.Xml.Linq;
+
+    /// <summary>The event service as the host serves it: resolver, loader and plug-ins in the web application.</summary>
+    [Collection("Machine")]
+    public class HostedEventServiceTests
+    {
+        readonly WebHost host;
+
+        public HostedEventServiceTests(WebHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void SyncAllWorkRemainingPostedAsSoapFixesTheProject()
+        {
+            const string soap = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<Start xmlns=\"http://tempuri.org/\"><teamFoundationServerURL>http://localhost:8080/</teamFoundationServerURL><projectName>Scrum</projectName></Start>" +
+                "</soap:Body></soap:Envelope>";
+            var client = new WebClient();
+            client.Headers["Content-Type"] = "text/xml; charset=utf-8";
+            client.Headers["SOAPAction"] = "\"http://tempuri.org/Start\"";
+            Assert.Contains("StartResponse", client.UploadString(host.BaseUrl + "SyncAllWorkRemaining.asmx", soap));
+            System.Func<string> workRemaining = () => (string)XDocument.Load(host.StatePath).Root.Element("WorkItems").Elements("WorkItem")
+                .Single(w => (int)w.Attribute("id") == 3).Elements("Field").Single(f => (string)f.Attribute("name") == "Fendetra.VSTS.Scrum.WorkRemaining");
+            TeamServer.WaitFor(() => workRemaining() == "8");
+            Assert.Equal("8", workRemaining());
+        }
+    }
+}

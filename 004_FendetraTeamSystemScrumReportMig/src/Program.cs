@@ -136,7 +136,7 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
 
                     XmlDocument wiTypeDoc = new XmlDocument();
 
-                    string bugWITypePath = System.IO.Path.Combine(processTemplatePath.FullName, "WorkItemTracking", "TypeDefinitions", "Bug.xml");
+                    string bugWITypePath = System.IO.Path.Combine(processTemplatePath.FullName, @"WorkItemTracking\TypeDefinitions\Bug.xml");
 
                     if (File.Exists(bugWITypePath))
                     {
@@ -233,7 +233,7 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                     WorkItemStore wiStore = (WorkItemStore)tfs.GetService(typeof(WorkItemStore));
                     Project objProject = wiStore.Projects[TeamProject];
 
-                    string sbiWITypePath = System.IO.Path.Combine(templateDirectory.FullName, "WorkItemTracking", "TypeDefinitions", "SprintBacklogItem.xml");
+                    string sbiWITypePath = System.IO.Path.Combine(templateDirectory.FullName, @"WorkItemTracking\TypeDefinitions\SprintBacklogItem.xml");
 
                     XmlDocument wiTypeDoc = new XmlDocument();
                     // A missing file throws here and is reported only by the generic message

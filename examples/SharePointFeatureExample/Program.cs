@@ -7,8 +7,9 @@ namespace SharePointFeatureExample
 {
     /// <summary>
     /// Does SharePoint's part for the site template feature: calls its receiver as SharePoint does
-    /// when the feature in FEATUREFOLDER is installed, deactivated or uninstalled, then says whether
-    /// the SCRUM template is in the store ($SHAREPOINT_STANDIN_DIR).
+    /// when the feature in FEATUREFOLDER is installed, deactivated or uninstalled (handing it the
+    /// folder's full path, as SharePoint does), then says whether the SCRUM template is in the store
+    /// ($SHAREPOINT_STANDIN_DIR).
     /// Usage: SharePointFeatureExample install|deactivate|uninstall FEATUREFOLDER
     /// </summary>
     class Program
@@ -20,7 +21,7 @@ namespace SharePointFeatureExample
                 Console.WriteLine("Usage: SharePointFeatureExample install|deactivate|uninstall FEATUREFOLDER");
                 return 1;
             }
-            var properties = new SPFeatureReceiverProperties { Definition = new SPFeatureDefinition { RootDirectory = args[1] } };
+            var properties = new SPFeatureReceiverProperties { Definition = new SPFeatureDefinition { RootDirectory = System.IO.Path.GetFullPath(args[1]) } };
             var receiver = new SFTSSTPInstallReceiver();
             switch (args[0])
             {

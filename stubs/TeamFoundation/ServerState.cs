@@ -77,9 +77,12 @@ namespace Microsoft.TeamFoundation.Client
             get { return File.GetLastWriteTime(path); }
         }
 
+        /// <summary>Writes the state to a file beside it, then puts that in its place, so readers never see half a file.</summary>
         internal void Save()
         {
-            document.Save(path);
+            string written = path + "." + Guid.NewGuid().ToString("N");
+            document.Save(written);
+            File.Replace(written, path, null);
             readTime = File.GetLastWriteTimeUtc(path);
         }
     }

@@ -14,7 +14,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.FeatureReceivers
         {
             SPGlobalAdmin sharepoint = new SPGlobalAdmin();
             string stp =
-                Path.Combine(properties.Definition.RootDirectory, "ProvisionedFiles", "sfts.stp");
+                Path.Combine(properties.Definition.RootDirectory, @"ProvisionedFiles\sfts.stp");
             // With no template file nothing is changed, so an existing SCRUM template is left in
             // place.
             if (File.Exists(stp))
