@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds the web application, lays it out in run/web (markup, web.config, bin/ with every assembly
-# and plug-in) and serves it on 127.0.0.1:PORT (default 8081) with nginx in front of
+# and plug-in) and serves it on 127.0.0.1:PORT (default 8081), at / and at /ScrumForTeamSystem/, with nginx in front of
 # fastcgi-mono-server4; the SharePoint pages of 006 are served as SharePoint serves them, in the
 # _layouts of any site, on 127.0.0.1:PORT+1, against the team server stand-in's state in run/tfs (the sample state
 # when there is none yet). The action log is run/EventHandler.log. Stops with Ctrl-C. RUN_DIR
@@ -44,11 +44,13 @@ http {
   server {
     listen 127.0.0.1:$port;
     root $web;
-    location / {
+    # The same application also under /ScrumForTeamSystem/, the address 006's redirect builds.
+    location ~ ^(/ScrumForTeamSystem)?(/.*)\$ {
       fastcgi_pass 127.0.0.1:$fcgi_port;
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";
-      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_param SCRIPT_NAME \$2;
+      fastcgi_param SCRIPT_FILENAME \$document_root\$2;
     }
   }
   server {
