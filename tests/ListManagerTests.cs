@@ -75,7 +75,6 @@ namespace Fendetra.TeamSystem.Tests
         public string Message { get; set; }
         public string Error { get; set; }
         public void Loaded() { Load(this, EventArgs.Empty); }
-        public void Save() { SaveLists(this, EventArgs.Empty); }
     }
 
     /// <summary>ucServerConnection and ucProjectList of the page with a selector.</summary>
@@ -121,37 +120,6 @@ namespace Fendetra.TeamSystem.Tests
             state.Root.Element("Identities").Add(new XElement("Identity", new XAttribute("account", CurrentUser), new XAttribute("sid", "S-1-5-21-1000"),
                 new XElement("Permission", new XAttribute("token", token), new XAttribute("action", "GENERIC_WRITE"))));
             state.Save(StandIn.StatePath(host));
-        }
-
-        [Fact]
-        public void TheListsOfAProjectAreEditedAndSaved()
-        {
-            NewServer("lists-job");
-            using (new SettingScope(typeof(IGlobalListService), ServicesSettings, ListNames, "Backlog Item Type"))
-            {
-                var session = new Session();
-                var connector = new ConnectorView(session, "lists-job", 8080, "Scrum");
-                var container = new ContainerView(session, "Scrum");
-                connector.ConnectToServer = true;
-                Assert.Equal(string.Format("User: '{0}'\r\nConnected: 'http://lists-job:8080' - 'Scrum'", CurrentUser), connector.Message);
-                container.Loaded();
-                ListView list = Assert.Single(container.Lists);
-                Assert.Equal(new[] { "<None>", "Development", "Testing", "Documentation" }, list.List);
-
-                list.Add("Review");
-                list.Delete("Testing");
-                list.Up("Review");
-                list.Down("Development");
-                container.Save();
-                Assert.Equal("Global lists saved to server", container.Message);
-
-                XElement state = StandIn.State("lists-job");
-                var saved = state.Descendants("GLOBALLIST").Where(g => (string)g.Attribute("name") == "Backlog Item Type - Scrum").Elements("LISTITEM").Select(i => (string)i.Attribute("value"));
-                Assert.Equal(new[] { "<None>", "Review", "Development", "Documentation" }, saved);
-                XElement field = state.Descendants("FIELD").Single(f => (string)f.Attribute("name") == "Backlog Item Type");
-                Assert.Equal("Backlog Item Type - Scrum", (string)field.Element("ALLOWEDVALUES").Element("GLOBALLIST").Attribute("name"));
-                Assert.Equal(new[] { "<None>", "Review", "Development", "Documentation" }, list.List);
-            }
         }
 
         [Fact]
@@ -217,6 +185,36 @@ namespace Fendetra.TeamSystem.Tests
                 Assert.Contains(check.Error.TrimEnd('.'), view.Error);
                 Assert.Null(view.Message);
             }
+        }
+    }
+
+    /// <summary>The list manager page as the web host serves it, at the address 006's redirect builds.</summary>
+    [Collection("Machine")]
+    public class ListManagerPageTests
+    {
+        readonly WebHost host;
+
+        public ListManagerPageTests(WebHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void AListIsEditedAndSavedThroughThePage()
+        {
+            const string page = "ScrumForTeamSystem/GlobalListManagerNoSelector.aspx?server=localhost&port=8080&project=Scrum&ssl=False";
+            const string list = "ucListBuilderContainer1$ctl00$";
+            var browser = new Browser(host.BaseUrl);
+            Assert.Contains("Connected: 'http://localhost:8080' - 'Scrum'", browser.Get(page));
+            browser.Post(page, list + "txtAddItem", "Review", list + "butAddItem", "Add");
+            browser.Post(page, list + "lbItemList", "Review", list + "butMoveUp", "Move up");
+            Assert.Contains("Global lists saved to server", browser.Post(page, "ucListBuilderContainer1$butSaveLists", "Save lists"));
+
+            XDocument state = XDocument.Load(host.StatePath);
+            var saved = state.Descendants("GLOBALLIST").Where(g => (string)g.Attribute("name") == "Backlog Item Type - Scrum").Elements("LISTITEM").Select(i => (string)i.Attribute("value"));
+            Assert.Equal(new[] { "<None>", "Development", "Testing", "Review", "Documentation" }, saved);
+            XElement field = state.Descendants("FIELD").Single(f => (string)f.Attribute("name") == "Backlog Item Type");
+            Assert.Equal("Backlog Item Type - Scrum", (string)field.Element("ALLOWEDVALUES").Element("GLOBALLIST").Attribute("name"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Win32;
 using Xunit;
 
@@ -10,26 +11,46 @@ namespace Fendetra.TeamSystem.Tests
     {
     }
 
-    /// <summary>Removes, at its end, a LocalMachine key that a test made and that did not exist before.</summary>
+    /// <summary>
+    /// Gives a test a LocalMachine key emptied, and puts back at its end exactly the keys and values
+    /// the key held before, whatever the test changed.
+    /// </summary>
     sealed class RegistryScope : IDisposable
     {
         private readonly string key;
-        private readonly bool existed;
+        private readonly List<string> keys = new List<string>();
+        private readonly List<Tuple<string, string, object, RegistryValueKind>> values = new List<Tuple<string, string, object, RegistryValueKind>>();
 
         public RegistryScope(string key)
         {
             this.key = key;
             using (RegistryKey found = Registry.LocalMachine.OpenSubKey(key))
             {
-                existed = found != null;
+                if (found != null) Read(found, key);
+            }
+            Registry.LocalMachine.DeleteSubKeyTree(key, false);
+        }
+
+        private void Read(RegistryKey found, string path)
+        {
+            keys.Add(path);
+            foreach (string name in found.GetValueNames())
+            {
+                values.Add(Tuple.Create(path, name, found.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames), found.GetValueKind(name)));
+            }
+            foreach (string name in found.GetSubKeyNames())
+            {
+                using (RegistryKey child = found.OpenSubKey(name)) Read(child, path + "\\" + name);
             }
         }
 
         public void Dispose()
         {
-            if (!existed)
+            Registry.LocalMachine.DeleteSubKeyTree(key, false);
+            foreach (string path in keys) Registry.LocalMachine.CreateSubKey(path).Dispose();
+            foreach (var value in values)
             {
-                Registry.LocalMachine.DeleteSubKeyTree(key, false);
+                using (RegistryKey found = Registry.LocalMachine.CreateSubKey(value.Item1)) found.SetValue(value.Item2, value.Item3, value.Item4);
             }
         }
     }

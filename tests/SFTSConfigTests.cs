@@ -13,8 +13,7 @@ namespace Fendetra.TeamSystem.Tests
     [Collection("Machine")]
     public class SFTSConfigTests
     {
-        const string SitePortKey = @"SOFTWARE\Fendetra\Agile Software Development with Scrum\Servers\8090";
-        const string SiteKey = SitePortKey + @"\scrum";
+        const string SiteKey = @"SOFTWARE\Fendetra\Agile Software Development with Scrum\Servers\8090\scrum";
 
         readonly frmMain form = new frmMain();
         readonly List<string> messages = new List<string>();
@@ -60,7 +59,6 @@ namespace Fendetra.TeamSystem.Tests
         public void ApplyWritesTheSiteWithTheDefaultEventingServiceAndAsksBeforeOverwriting()
         {
             using (new RegistryScope(@"SOFTWARE\Fendetra"))
-            using (new RegistryScope(SitePortKey))
             {
                 Enter("http://127.0.0.1:8090/Scrum", "http://tfs:8080");
                 Assert.True(Control<Button>("btnApply").Enabled);
@@ -81,7 +79,6 @@ namespace Fendetra.TeamSystem.Tests
         public void InvalidFieldsAreMarkedAndASiteWithoutAPathIsRefused()
         {
             using (new RegistryScope(@"SOFTWARE\Fendetra"))
-            using (new RegistryScope(SitePortKey))
             {
                 Control<CheckBox>("chkUseDefaultEventService").Checked = false;
                 Control<TextBox>("txtEventingService").Text = "not a uri";

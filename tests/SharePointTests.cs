@@ -60,7 +60,6 @@ namespace Fendetra.TeamSystem.Tests
             using (new RegistryScope(@"SOFTWARE\Fendetra"))
             using (new RegistryScope(@"SOFTWARE\Microsoft"))
             {
-                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Fendetra", false);
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ClientKey))
                 {
                     key.SetValue("tfs", "https://tfs.example:8443/");
