@@ -46,12 +46,18 @@ namespace Fendetra.TeamSystem.Tests
         public void UpgradesTheReportsAndTypesOnceAndSkipsTheDoneStepsTheSecondTime()
         {
             string server = StandIn.NewServer("migrate");
+            XDocument old = XDocument.Load(Path.Combine(reportServer, "localhost.xml"));
+            old.Root.Add(new XElement("Item", new XAttribute("path", "/Scrum/Scrum"), new XAttribute("type", "Folder")),
+                new XElement("Item", new XAttribute("path", "/Scrum/Scrum/Scrum Velocity"), new XAttribute("type", "Report")));
+            old.Save(Path.Combine(reportServer, "localhost.xml"));
             string output = Run("/server:" + server, "/project:Scrum", "/processtemplate:" + template);
             Assert.Contains("Upgrade complete", output);
 
             Assert.NotNull(Item("/Scrum/ReportBackups/Sprint Burndown"));
             Assert.NotNull(Item("/Scrum/ReportBackups/Archive/Velocity"));
             Assert.Null(Item("/Scrum/Archive"));
+            Assert.Equal("/Scrum/ReportBackups/Scrum/Scrum Velocity", (string)Item("/Scrum/ReportBackups/Scrum/Scrum Velocity").Attribute("path"));
+            Assert.Null(Item("/Scrum/Scrum"));
             Assert.Equal("Folder", (string)Item("/Scrum/Product Reports").Attribute("type"));
             XElement velocity = Item("/Scrum/Product Reports/Trends/Velocity");
             Assert.Equal("/TfsReportDS", (string)velocity.Element("DataSource").Attribute("reference"));
@@ -71,6 +77,24 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Contains("Project Scrum already is upto date. Skipping Bug WorkItem Type upgrade", output);
             Assert.Contains("Upgrade complete", output);
             Assert.Null(Item("/Scrum/Sprint Reports/Sprint Burndown"));
+        }
+
+        [Fact]
+        public void AFailedBugUpgradeIsReportedAsFailed()
+        {
+            using (ZipArchive zip = ZipFile.Open(template, ZipArchiveMode.Update))
+            {
+                zip.Entries.Single(e => e.Name == "Bug.xml").Delete();
+                using (var writer = new StreamWriter(zip.CreateEntry("WorkItemTracking/TypeDefinitions/Bug.xml").Open()))
+                {
+                    writer.Write("<witd:WITD xmlns:witd='http://schemas.microsoft.com/VisualStudio/2005/workitemtracking/typedef'><WORKITEMTYPE name='Bug'><FIELDS>" +
+                        "<FIELD name='Title' refname='System.Title' type='String' /><FIELD name='Notes' refname='Fendetra.TeamSystem.Scrum.Notes' type='String' /></FIELDS></WORKITEMTYPE></witd:WITD>");
+                }
+            }
+            string output = Run("/server:" + StandIn.NewServer("migrate-failed"), "/project:Scrum", "/processtemplate:" + template);
+            Assert.Contains("Failed to import new Bug workitem type", output);
+            Assert.Contains("Upgrade failed", output);
+            Assert.DoesNotContain("Upgrade complete", output);
         }
 
         [Fact]

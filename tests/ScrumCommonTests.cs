@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using Fendetra.TeamSystem.Scrum.Common;
 using Xunit;
@@ -15,6 +16,7 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Equal(new[] { "Scrum" }, server.Projects.Select(p => p.Name).ToArray());
             Assert.Same(server.Projects[0], server.Projects["Scrum"]);
             Assert.Null(server.Projects["Legacy"]);
+            Assert.Throws<WebException>(() => new Server("http://common-nowhere:8080"));
         }
 
         [Fact]
@@ -26,6 +28,7 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Equal("Sprint 2", project.Sprints.GetByNumber(2).Title);
             Assert.Equal(1, project.Sprints.FindById(1).Number);
             Assert.Null(project.Sprints.GetByNumber(7));
+            Assert.Equal("In Progress", project.Sprints.GetByNumber(2).CurrentStatus);
 
             Sprint added = project.Sprints.Add();
             Assert.Equal(3, added.Number);
@@ -66,6 +69,24 @@ namespace Fendetra.TeamSystem.Tests
             item.Save();
             Assert.Equal("1", StandIn.Field("common-sbis", 5, "Fendetra.VSTS.Scrum.WorkRemaining"));
             Assert.Equal("In Progress", StandIn.Field("common-sbis", 5, "System.State"));
+        }
+
+        [Fact]
+        public void SprintBacklogItemsAreFoundBySprintAndCreated()
+        {
+            Project project = new Server(StandIn.NewServer("common-sbi-add")).Projects["Scrum"];
+            Assert.Equal(2, project.SprintBacklogItems.GetByNumber(2).SprintNumber);
+            Assert.Null(project.SprintBacklogItems.GetByNumber(5));
+            SprintBacklogItem added = project.SprintBacklogItems.Add();
+            Assert.Equal("Sprint 3", added.Title);
+            Assert.Same(added, project.SprintBacklogItems.FindById(added.Id));
+
+            var task = new SprintBacklogItem { Project = project, Title = "Write the help" };
+            task.Save();
+            var saved = StandIn.State("common-sbi-add").Element("WorkItems").Elements("WorkItem").Single(w => (int)w.Attribute("id") == task.WorkItem.Id);
+            Assert.Equal("Sprint Backlog Item", (string)saved.Attribute("type"));
+            Assert.Equal("Scrum", (string)saved.Attribute("project"));
+            Assert.Equal("Write the help", StandIn.Field("common-sbi-add", task.WorkItem.Id, "System.Title"));
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace Fendetra.TeamSystem.Tests
             {
                 Configure("Scrum", "not a uri", "http://127.0.0.1:8081/");
                 string location;
-                Assert.Contains("Could not determine Eventing Service URI", Request("Scrum/", out location));
+                Assert.Contains("Could not parse the TFS Server Uri", Request("Scrum/", out location));
                 Assert.Null(location);
                 Assert.Contains("Could not determine project name from WSS Url", Request("", out location));
                 Assert.Null(location);
@@ -113,7 +113,7 @@ namespace Fendetra.TeamSystem.Tests
         }
 
         [Fact]
-        public void InstallingAddsOrReplacesTheTemplateAndUninstallingOrDeactivatingRemovesIt()
+        public void InstallingOrActivatingAddsTheTemplateAndUninstallingOrDeactivatingRemovesIt()
         {
             var receiver = new SFTSSTPInstallReceiver();
             receiver.FeatureInstalled(Feature("old"));
@@ -128,11 +128,14 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Null(Installed());
             receiver.FeatureUninstalling(Feature(null));
 
-            receiver.FeatureInstalled(Feature("again"));
+            var feature = Feature("again");
+            receiver.FeatureInstalled(feature);
             receiver.FeatureActivated(Feature(null));
             Assert.Equal("again", Installed());
-            receiver.FeatureDeactivating(Feature(null));
+            receiver.FeatureDeactivating(feature);
             Assert.Null(Installed());
+            receiver.FeatureActivated(feature);
+            Assert.Equal("again", Installed());
         }
     }
 }

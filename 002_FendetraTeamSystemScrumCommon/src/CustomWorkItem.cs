@@ -103,6 +103,15 @@ namespace Fendetra.TeamSystem.Scrum.Common
         }
 
         /// <summary>
+        /// Standard constructor of a wrapper for the given work item type, required for serialization
+        /// </summary>
+        /// <param name="type">The type.</param>
+        protected CustomWorkItem(string type) : this()
+        {
+            this.type = type;
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="CustomWorkItem"/> class.
         /// </summary>
         /// <param name="project">The project.</param>
@@ -144,12 +153,13 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             StructureLog.DefaultLog.LogVerboseEnter();
             // Only when there is no bound work item and a store is given is a new work item of
-            // type "Sprint" created in the "Empty01" project.
+            // this item's type created in its project, with its title.
             if (workItem == null && workItemStore != null)
             {
-                WorkItemTypeCollection wit = workItemStore.Projects["Empty01"].WorkItemTypes;
-                WorkItemType sprintWIT = wit["Sprint"];
-                workItem = new WorkItem(sprintWIT);
+                WorkItemTypeCollection wit = workItemStore.Projects[project.Name].WorkItemTypes;
+                WorkItemType itemWIT = wit[type];
+                workItem = new WorkItem(itemWIT);
+                workItem.Title = title;
             }
 
             // Save needs the work item open for editing; Open is called only when it is not open
@@ -172,7 +182,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// </remarks>
         public void Save()
         {
-            Save(null);
+            Save(project != null ? project.WorkItemStore : null);
         }
 
         /// <summary>

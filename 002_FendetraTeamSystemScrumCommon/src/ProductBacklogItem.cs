@@ -139,7 +139,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <summary>
         /// Initializes a new instance of the <see cref="ProductBacklogItem"/> class.
         /// </summary>
-        public ProductBacklogItem()
+        public ProductBacklogItem() : base(Constants.ProductBacklogItem)
         {
             StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
         }

@@ -86,9 +86,10 @@ namespace Fendetra.TeamSystem.Scrum.Common
             }
             catch (Exception e)
             {
-                // Any failure is logged and swallowed, so the constructor still returns; Projects,
-                // WorkItemStore and the other members may then be null and callers must check.
+                // Any failure is logged and passed on, so no Server without its projects and
+                // services reaches the caller.
                 StructureLog.DefaultLog.ForceError("Error in Server constructor", "Message = " + e.Message + ", Stack Trace = " + e.StackTrace);
+                throw;
             }
             StructureLog.DefaultLog.LogVerboseExit();
         }

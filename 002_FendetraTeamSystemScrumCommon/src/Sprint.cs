@@ -39,8 +39,8 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public String CurrentStatus
         {
             get { return this.currentStatus; }
-            // Writes the same field as State, but each property keeps its own copy, so after one
-            // is set the other can disagree with the work item.
+            // Reads the state when loaded and writes the same field as State, but each property
+            // keeps its own copy, so after one is set the other can disagree with the work item.
             set { this.currentStatus = value; this.SetField("System.State", value); }
         }
 
@@ -151,7 +151,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <summary>
         /// Initializes a new instance of the <see cref="Sprint"/> class.
         /// </summary>
-        public Sprint()
+        public Sprint() : base("Sprint")
         {
             StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
         }
@@ -164,6 +164,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             this.capacity = GetFieldAsInt("Fendetra.VSTS.Scrum.Capacity");
             this.description = GetFieldAsString("System.Description");
             this.state = GetFieldAsString("System.State");
+            this.currentStatus = this.state;
             // The number is read from the field; sorting, lookups and numbering in the collections
             // all depend on it.
             this.number = GetFieldAsInt("Fendetra.VSTS.Scrum.SprintNumber");

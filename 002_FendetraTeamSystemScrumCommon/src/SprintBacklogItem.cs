@@ -108,7 +108,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <summary>
         /// Initializes a new instance of the <see cref="SprintBacklogItem"/> class.
         /// </summary>
-        public SprintBacklogItem()
+        public SprintBacklogItem() : base("Sprint Backlog Item")
         {
             StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
         }

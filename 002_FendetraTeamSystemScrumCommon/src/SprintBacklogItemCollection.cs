@@ -50,13 +50,13 @@ namespace Fendetra.TeamSystem.Scrum.Common
 
 
         /// <summary>
-        /// Adds a new Sprint to the collection.
+        /// Adds a new Sprint Backlog Item, titled after the next sprint number, to the collection.
         /// </summary>
         /// <returns></returns>
-        public Sprint Add()
+        public SprintBacklogItem Add()
         {
             StructureLog.DefaultLog.LogVerboseEnter();
-            // The new number is one more than the highest Number present, so gaps are not reused;
+            // The new number is one more than the highest SprintNumber present, so gaps are not reused;
             // an empty collection gives 1.
             int nextSprintNum = this.GetNextIncrement();
 
@@ -72,7 +72,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // save
             newSprintWorkItem.Save();
             // now add the work item to the collection we already have
-            Sprint newSprint = (Sprint)this.AddToCollection(newSprintWorkItem);
+            SprintBacklogItem newSprint = (SprintBacklogItem)this.AddToCollection(newSprintWorkItem);
             // sort the collection
             this.Sort();
             StructureLog.DefaultLog.LogVerboseExit();
@@ -81,20 +81,18 @@ namespace Fendetra.TeamSystem.Scrum.Common
         }
 
         /// <summary>
-        /// Gets the sprint by number.
+        /// Gets the first sprint backlog item of the sprint with that number.
         /// </summary>
         /// <param name="sprintNum">The sprint num.</param>
         /// <returns></returns>
-        public Sprint GetByNumber(int sprintNum)
+        public SprintBacklogItem GetByNumber(int sprintNum)
         {
             StructureLog.DefaultLog.LogVerboseEnterExit();
-            // Returns null when no sprint has that number.
-            return (Sprint)this.Find(delegate(CustomWorkItem sprint)
+            // Returns null when no item is in the sprint with that number.
+            return (SprintBacklogItem)this.Find(delegate(CustomWorkItem sprint)
             {
                 StructureLog.DefaultLog.LogVerboseEnterExit("Custom Find delegate for Sprint");
-                // Casts each entry to Sprint, so the collection must hold only Sprint instances
-                // for this to work.
-                return ((Sprint)sprint).Number == sprintNum;
+                return ((SprintBacklogItem)sprint).SprintNumber == sprintNum;
             });
         }
 
@@ -144,7 +142,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             {
                 // Keeps the running maximum; for numbers 2, 5 and 3 it ends at 5 and the method
                 // returns 6.
-                maxNum = maxNum < ((Sprint)sprint).Number ? ((Sprint)sprint).Number : maxNum;
+                maxNum = maxNum < ((SprintBacklogItem)sprint).SprintNumber ? ((SprintBacklogItem)sprint).SprintNumber : maxNum;
             });
             StructureLog.DefaultLog.LogVerboseExit("Next Sprint number = ", (maxNum + 1).ToString(CultureInfo.InvariantCulture));
             return ++maxNum;
@@ -160,7 +158,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             return delegate(CustomWorkItem x, CustomWorkItem y)
             {
                 StructureLog.DefaultLog.LogVerboseEnterExit("Custom Comparison<Sprint> delegate");
-                return ((Sprint)x).Number.CompareTo(((Sprint)y).Number);
+                return ((SprintBacklogItem)x).SprintNumber.CompareTo(((SprintBacklogItem)y).SprintNumber);
             };
         }
 

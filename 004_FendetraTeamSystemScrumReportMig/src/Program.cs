@@ -37,6 +37,7 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
         private static string teamProject;
         private static ReportingService reportingService;
         private static TeamFoundationServer tfs;
+        private static bool upgradeFailed;
         private const string PROCESSTEMPLATE_KEY = @"HKEY_LOCAL_MACHINE\SOFTWARE\Fendetra\Agile Software Development with Scrum\";
         private const string PROCESSTEMPLATE_VALUE = @"ProcessTemplatePath";
 
@@ -170,6 +171,7 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                                 else
                                 {
                                     Console.WriteLine("Could not validate WI {0}", wi.Id);
+                                    upgradeFailed = true;
                                 }
                             }
                         }
@@ -184,9 +186,10 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                 {
                     // Any failure stops the loop, so bugs after the failing one keep an empty
                     // detail field. A rerun then skips them, because the field definition already
-                    // exists.
+                    // exists, so the run is reported as failed.
                     Console.WriteLine("Failed to import new Bug workitem type.{0}\t{1}", Environment.NewLine,
                                       ex.Message);
+                    upgradeFailed = true;
                 }
             }
         }
@@ -236,16 +239,16 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                     string sbiWITypePath = System.IO.Path.Combine(templateDirectory.FullName, @"WorkItemTracking\TypeDefinitions\SprintBacklogItem.xml");
 
                     XmlDocument wiTypeDoc = new XmlDocument();
-                    // A missing file throws here and is reported only by the generic message
-                    // below.
+                    // A missing file throws here and is reported by the message below.
                     wiTypeDoc.Load(sbiWITypePath);
                     Console.WriteLine("Updating \"Sprint Backlog Item\" work item template definition.");
                     objProject.WorkItemTypes.Import(wiTypeDoc.DocumentElement);
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    Console.WriteLine("En error occured while updating the \"Sprint Backlog Item\" work item template");
+                    Console.WriteLine("En error occured while updating the \"Sprint Backlog Item\" work item template.{0}\t{1}", Environment.NewLine, ex.Message);
+                    upgradeFailed = true;
                 }
             }
 
@@ -321,12 +324,8 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                     // itself.
                     if (string.Compare(catItem.Name, BackupFolderName, true, System.Threading.Thread.CurrentThread.CurrentCulture) != 0)
                     {
-                        // The target path is built by lowercasing the whole path, then swapping
-                        // the first occurrence of the project name. For example, /Proj/Sub/R
-                        // becomes /proj/Proj/ReportBackups/sub. It relies on Reporting Services
-                        // treating path case loosely, and fails if the project name also appears
-                        // deeper in the path.
-                        CreateRSFolder(reportingService, catItem.Name, GetItemParent(catItem).ToLower().Replace(TeamProject.ToLower(), string.Format("{0}/{1}", TeamProject, BackupFolderName)), null);
+                        // The folder is made again at the same place under the backup folder.
+                        CreateRSFolder(reportingService, catItem.Name, GetBackupPath(GetItemParent(catItem)), null);
                         BackupFolder(catItem.Path);
                         // The source folder is deleted only after its children have been moved out
                         // by the recursive call.
@@ -335,8 +334,8 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                 }
                 else
                 {
-                    Console.WriteLine("\t{0}", catItem.Path.ToLower().Replace(TeamProject.ToLower(), string.Empty));
-                    string path = catItem.Path.ToLower().Replace(TeamProject.ToLower(), string.Format("{0}/{1}", TeamProject, BackupFolderName));
+                    Console.WriteLine("\t{0}", catItem.Path.Substring(TeamProject.Length + 1));
+                    string path = GetBackupPath(catItem.Path);
                     reportingService.MoveItem(catItem.Path, path);
                 }
             }
@@ -344,9 +343,16 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
 
         private static string GetItemParent(CatalogItem item)
         {
-            // Replace removes every occurrence of the name, not just the last segment. For
-            // example, /a/Reports/Reports gives "/a".
-            return item.Path.Replace(item.Name, string.Empty).TrimEnd(new[] { '/' });
+            // Only the last segment, the item's own name, is cut off: /a/Reports/Reports gives
+            // "/a/Reports".
+            return item.Path.Substring(0, item.Path.Length - item.Name.Length).TrimEnd(new[] { '/' });
+        }
+
+        private static string GetBackupPath(string path)
+        {
+            // The project segment that starts every path is followed by the backup folder, case
+            // kept: /Proj/Sub/R becomes /Proj/ReportBackups/Sub/R.
+            return string.Format("/{0}/{1}{2}", TeamProject, BackupFolderName, path.Substring(TeamProject.Length + 1));
         }
 
         private static void CreateReports(string rsPath, string processTemplatePath)
@@ -584,6 +590,11 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
 
                         //cleanup
                         templatePath.Delete(true);
+                        if (upgradeFailed)
+                        {
+                            Console.WriteLine("Upgrade failed");
+                            Environment.Exit(1);
+                        }
                         Console.WriteLine("Upgrade complete");
                         // Cleanup is skipped if an exception escapes earlier, which leaves the
                         // temp folder behind.
@@ -599,6 +610,10 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
                 {
                     Environment.Exit(1);
                 }
+            }
+            else
+            {
+                Environment.Exit(1);
             }
         }
 

@@ -99,16 +99,14 @@ namespace Fendetra.TeamSystem.Scrum.SFTSConfigWSS
                 try
                 {
                     RegistryKey cgoRootKey = Registry.LocalMachine.OpenSubKey(TFSURI_REGISTRYKEY, true);
-                    // The using block disposes only the key that was opened here. When the key is
-                    // created below instead, that created key is not covered by this block.
+                    //Root key not in registry
+                    if (cgoRootKey == null)
+                    {
+                        cgoRootKey = Registry.LocalMachine.CreateSubKey(TFSURI_REGISTRYKEY);
+                    }
+                    // The using block disposes the root key, whether it was opened or created.
                     using (RegistryKey openedRootKey = cgoRootKey)
                     {
-                        //Root key not in registry
-                        if (cgoRootKey == null)
-                        {
-                            cgoRootKey = Registry.LocalMachine.CreateSubKey(TFSURI_REGISTRYKEY);
-                        }
-
                         // An empty name means the WSS path was rejected and the user has already
                         // been told, so nothing is written.
                         string wssSubKeyName = GetWSSRegistrySubKey(wssUri);
@@ -144,10 +142,15 @@ namespace Fendetra.TeamSystem.Scrum.SFTSConfigWSS
                                 // By this point tfsUri and eventingServiceUri are non-null,
                                 // because ValidateUris succeeded and the default event address is
                                 // derived from a valid TFS address.
-                                this.SetRegistryValues(wssConfigKey, tfsUri.ToString(), eventingServiceUri.ToString());
-                                
-                                MessageBox.Show("The Fendetra Scrum for Team System WSS Configuration has successfully been applied", "Configuration Applied", MessageBoxButtons.OK);
-                                this.btnApply.Enabled = false;
+                                bool applied = this.SetRegistryValues(wssConfigKey, tfsUri.ToString(), eventingServiceUri.ToString());
+                                // A subkey created above is not covered by the using block.
+                                wssConfigKey.Close();
+
+                                if (applied)
+                                {
+                                    MessageBox.Show("The Fendetra Scrum for Team System WSS Configuration has successfully been applied", "Configuration Applied", MessageBoxButtons.OK);
+                                    this.btnApply.Enabled = false;
+                                }
                             }
                         }
                         else
@@ -174,7 +177,7 @@ namespace Fendetra.TeamSystem.Scrum.SFTSConfigWSS
             }
         }
 
-        private void SetRegistryValues(RegistryKey cgoKey, string tfsUriRegistryValue, string eventServiceRegistryValue)
+        private bool SetRegistryValues(RegistryKey cgoKey, string tfsUriRegistryValue, string eventServiceRegistryValue)
         {
             try
             {            
@@ -182,10 +185,13 @@ namespace Fendetra.TeamSystem.Scrum.SFTSConfigWSS
                 // is not attempted.
                 cgoKey.SetValue(TFSURI_REGISTRYVALUE, tfsUriRegistryValue, RegistryValueKind.String);
                 cgoKey.SetValue(EVENTSERVICE_REGISTRYVALUE, eventServiceRegistryValue, RegistryValueKind.String);
+                return true;
             }
             catch (Exception e)
             {
+                // The caller then reports no success and leaves Apply enabled for a retry.
                 MessageBox.Show(string.Format("Could not set the registry values. Error: {0}", e.Message), "Error setting registry values", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
         }
 

@@ -161,7 +161,7 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
 
         private void UnSubscribe()
         {
-            // Every failure is swallowed, and the registry entries are removed only after the
+            // Every failure is reported, and the registry entries are removed only after the
             // server call succeeds, so a failed unsubscribe leaves the stored number in place for
             // a retry.
             try
@@ -171,8 +171,10 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
                 sm.RemoveNotificationSubscription(tfsName, subscriptionId);
                 RemoveRegKey();
             }
-            catch
+            catch (Exception e)
             {
+                Console.WriteLine("Could not unsubscribe: {0}", e.Message);
+                Environment.ExitCode = 1;
             }
         }
 
@@ -194,8 +196,7 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
             catch
             {
                 // A missing key or value surfaces here as a null dereference and is rethrown
-                // without its cause; the caller swallows it, so unsubscribing silently does
-                // nothing.
+                // without its cause; the caller reports it.
                 throw new InvalidOperationException();
             }
 

@@ -12,10 +12,15 @@ namespace ScrumExample
     {
         static int Main(string[] args)
         {
-            var server = new Server(args.Length > 0 ? args[0] : "http://localhost:8080");
-            if (server.Projects == null)
+            string url = args.Length > 0 ? args[0] : "http://localhost:8080";
+            Server server;
+            try
             {
-                Console.WriteLine("Could not connect to {0}", server.Name);
+                server = new Server(url);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Could not connect to {0}: {1}", url, e.Message);
                 return 1;
             }
             foreach (Project project in server.Projects)

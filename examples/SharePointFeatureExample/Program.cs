@@ -7,10 +7,10 @@ namespace SharePointFeatureExample
 {
     /// <summary>
     /// Does SharePoint's part for the site template feature: calls its receiver as SharePoint does
-    /// when the feature in FEATUREFOLDER is installed, deactivated or uninstalled (handing it the
+    /// when the feature in FEATUREFOLDER is installed, activated, deactivated or uninstalled (handing it the
     /// folder's full path, as SharePoint does), then says whether the SCRUM template is in the store
     /// ($SHAREPOINT_STANDIN_DIR).
-    /// Usage: SharePointFeatureExample install|deactivate|uninstall FEATUREFOLDER
+    /// Usage: SharePointFeatureExample install|activate|deactivate|uninstall FEATUREFOLDER
     /// </summary>
     class Program
     {
@@ -18,7 +18,7 @@ namespace SharePointFeatureExample
         {
             if (args.Length != 2)
             {
-                Console.WriteLine("Usage: SharePointFeatureExample install|deactivate|uninstall FEATUREFOLDER");
+                Console.WriteLine("Usage: SharePointFeatureExample install|activate|deactivate|uninstall FEATUREFOLDER");
                 return 1;
             }
             var properties = new SPFeatureReceiverProperties { Definition = new SPFeatureDefinition { RootDirectory = System.IO.Path.GetFullPath(args[1]) } };
@@ -27,6 +27,9 @@ namespace SharePointFeatureExample
             {
                 case "install":
                     receiver.FeatureInstalled(properties);
+                    break;
+                case "activate":
+                    receiver.FeatureActivated(properties);
                     break;
                 case "deactivate":
                     receiver.FeatureDeactivating(properties);

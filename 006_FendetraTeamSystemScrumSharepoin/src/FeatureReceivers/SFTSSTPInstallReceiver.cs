@@ -39,13 +39,14 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.FeatureReceivers
 
         public override void FeatureActivated(SPFeatureReceiverProperties properties)
         {
+            // Deactivation removes the template, so activation adds it back as installing does.
+            FeatureInstalled(properties);
         }
 
         public override void FeatureDeactivating(SPFeatureReceiverProperties properties)
         {
-            // Deactivation removes the template just as uninstall does, and activation does not
-            // add it back, so after a deactivate and activate cycle it is gone until the feature
-            // is reinstalled.
+            // Deactivation removes the template just as uninstall does, until the feature is
+            // activated again.
             SPGlobalAdmin sharepoint = new SPGlobalAdmin();
             if (sharepoint.ListCustomGlobalWebTemplates(1033).Contains("SCRUM"))
                 sharepoint.DeleteCustomGlobalWebTemplate("SCRUM", 1033);

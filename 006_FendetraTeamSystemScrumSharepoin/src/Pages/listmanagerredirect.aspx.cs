@@ -39,8 +39,8 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 				Uri eventServiceUri = null;
                 
 				//Resolve the url of assigned project in the side-by-side architecture model.
-				//
-				using(SPWeb web = SPControl.GetContextWeb(Context))
+				//The context web belongs to the request, so it is not disposed here.
+				SPWeb web = SPControl.GetContextWeb(Context);
 				{
 					// The server-relative URL of a project site ends in the project name, so the
 					// last path segment is used; a root site ("/") has no segment after its slash and
@@ -88,8 +88,9 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 							// ThreadAbortException.
 							Response.Redirect(redirectUri, false);
 						}
-						else
+						else if(errorDiv.InnerHtml.Length == 0)
 						{
+							// A parse error that the lookup reported is kept.
 							errorDiv.InnerHtml =
 								"Could not determine Eventing Service URI. If you are not running WSS on the TFS Appliation Tier please ensure you have run the SFTSConfigWss tool";
 						}
@@ -122,7 +123,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 			RegistryKey key;
 			string connStr;
 			string eventStr;
-			using(SPWeb web = SPControl.GetContextWeb(Context))
+			SPWeb web = SPControl.GetContextWeb(Context);
 			{
 				serverRelativeUrl = web.ServerRelativeUrl;
 			
@@ -149,9 +150,8 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 							}
 
 							eventStr = key.GetValue(EVENTSERVICE_REGISTRYVALUE, null) as string;
-							// A missing event value is not an error here, but eventServiceUri then
-							// stays null and the redirect in Page_Load would throw when it reads
-							// its Scheme.
+							// A missing event value leaves eventServiceUri null, which fails the
+							// lookup below.
 							if(!string.IsNullOrEmpty(eventStr))
 							{
 								if(!Uri.TryCreate(eventStr, UriKind.Absolute, out eventServiceUri))
@@ -180,7 +180,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 				}
 			}
 
-			return true;
+			return eventServiceUri != null;
 		}
 
         /// <summary>

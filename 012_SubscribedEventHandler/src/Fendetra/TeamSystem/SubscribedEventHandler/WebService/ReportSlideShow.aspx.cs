@@ -65,7 +65,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebService
             {
                 int nMaxIndex = Reports.Length;
                 nDisplaySubscript = Convert.ToInt32(hidDisplayIndex.Value);
-                nDisplaySubscript = (nDisplaySubscript == (nMaxIndex - 1)) ? 0 : nDisplaySubscript + 1;            
+                nDisplaySubscript = (nDisplaySubscript >= (nMaxIndex - 1)) ? 0 : nDisplaySubscript + 1;            
                 ReportToDisplay = Reports[nDisplaySubscript];
             }
             else
