@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Xml.Linq;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Constants.Enums;
+using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.EventArgObjects;
 using Fendetra.TeamSystem.SubscribedEventHandler.Infrastructure.Interfaces;
 using Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining;
 using Fendetra.TeamSystem.SubscribedEventHandler.Services;
@@ -138,6 +142,48 @@ namespace Fendetra.TeamSystem.Tests
         }
 
         [Fact]
+        public void AContributingItemWithoutTheSumFieldAddsNothing()
+        {
+            string url = StandIn.NewServer("rules-fieldless");
+            TeamServer.Change(url, 5, WorkRemaining, 6);
+            TeamServer.Link(url, 8, 3);
+            using (new SettingScope(typeof(UpdateWorkRemainingProcessor), RefreshSettings, "ContributingWorkItemTypeNames", "Sprint Backlog Item", "Bug"))
+            {
+                Update(url, Events.WorkRemaining(5, 3, 6));
+            }
+            Assert.Equal("11", StandIn.Field("rules-fieldless", 3, WorkRemaining));
+        }
+
+        sealed class UnreachableRepository : IWorkItemStoreRepository
+        {
+            public event EventHandler<ActionEventArgs> Action;
+            public event EventHandler<ExceptionActionEventArgs> ExceptionAction;
+            public WorkItemStore GetWorkItemStore(string tfsUri) { throw new WebException("unreachable"); }
+            public WorkItemStore GetWorkItemStore(string tfsUri, string sessionId) { throw new WebException("unreachable"); }
+        }
+
+        [Fact]
+        public void WithOnlyActionHandledAFailureReachesTheCallerOrTheEndOfTheRun()
+        {
+            string url = StandIn.NewServer("rules-invalid");
+            TeamServer.Change(url, 4, "System.State", "Done");
+            TeamServer.Change(url, 5, "System.State", "Done");
+            XDocument state = XDocument.Load(StandIn.StatePath("rules-invalid"));
+            state.Descendants("WorkItem").Single(w => (int)w.Attribute("id") == 3).Elements("Field").Single(f => (string)f.Attribute("name") == "System.Title").Remove();
+            state.Save(StandIn.StatePath("rules-invalid"));
+            var transitions = new StateTransitionProcessor(Repository);
+            transitions.Action += delegate { };
+            Assert.Throws<ValidationException>(() => transitions.Process(new TestEvent(Events.State(5, "In Progress", "Done"), url)));
+
+            var sync = new SynchroniseAllWorkRemaining(new UnreachableRepository());
+            var actions = new List<string>();
+            sync.Action += (sender, e) => { lock (actions) actions.Add(e.EventMessage); };
+            sync.Process(new TestEvent(new SynchroniseWorkRemainingEvent { ProjectName = "Scrum" }, url));
+            TeamServer.WaitFor(() => { lock (actions) return actions.Contains("Action Completed"); });
+            Assert.Contains("Action Completed", actions);
+        }
+
+        [Fact]
         public void TransitionsMatchWithWildcards()
         {
             Assert.True(new Transition("System.State", "*", "Done") == new Transition("System.State", "In Progress", "Done"));
@@ -213,6 +259,12 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Single(queue.PeekQueuedEventsByEventType(typeof(WorkItemChangedEvent)));
             Assert.Equal(2, queue.PeekQueuedEvents().Length);
 
+            ITSEvent queued = queue.PeekQueuedEvents()[0];
+            TFSEventState seen = TFSEventState.EventAdded;
+            queued.StateChanged += delegate { seen = queued.State; };
+            queued.State = TFSEventState.None;
+            Assert.Equal(TFSEventState.None, seen);
+
             var worker = (IWorkerProcess)Internal("WorkerProcess", queue);
             var recorder = new Recorder();
             var errors = new List<Exception>();
@@ -228,6 +280,40 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Equal(2, errors.Count);
             Assert.Contains(typeof(Failing).FullName, errors[0].Message);
             Assert.Equal("broken", errors[0].InnerException.Message);
+        }
+
+        abstract class AbstractProcessor : ITSEventProcessor
+        {
+            public abstract void Process(ITSEvent tfsEvent);
+        }
+
+        interface IDerivedProcessor : ITSEventProcessor
+        {
+        }
+
+        [Fact]
+        public void TheWorkerStartsOnceAndGoesOnWithOnlyActionHandled()
+        {
+            var queue = (ITSEventQueueService)Internal("EventQueueService");
+            queue.Enqueue(new WorkItemChangedEvent(), new TFSIdentity { Url = "http://queue:8080/" });
+            var worker = (IWorkerProcess)Internal("WorkerProcess", queue);
+            var actions = new List<string>();
+            worker.Action += (sender, e) => { lock (actions) actions.Add(e.EventMessage); };
+            var recorder = new Recorder();
+            worker.RegisterEventProcessor(new Failing());
+            worker.RegisterEventProcessor(recorder);
+            worker.StartProcess();
+            worker.StartProcess();
+            TeamServer.WaitFor(() => !worker.IsRunning && recorder.Seen.Count == 1);
+            Assert.Single(recorder.Seen);
+            Assert.Single(actions, "Process Started");
+
+            using (new SettingScope(typeof(IWorkerProcess), "Fendetra.TeamSystem.SubscribedEventHandler.Services.Properties.Settings", "EventServiceAssembles", typeof(EventServiceTests).Assembly.Location))
+            {
+                object loader = Internal("EventProcessorsLoader", worker, null);
+                loader.GetType().GetMethod("LoadPluginAssemblies").Invoke(loader, null);
+            }
+            Assert.Contains("'" + typeof(Recorder).FullName + "' registered", actions);
         }
 
         [Fact]

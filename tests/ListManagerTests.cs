@@ -153,6 +153,12 @@ namespace Fendetra.TeamSystem.Tests
             Assert.Equal(new[] { "a", "B", "b", "c" }, list.List);
             list.Delete("b");
             Assert.Equal(new[] { "a", "c" }, list.List);
+
+            list.List = new[] { "a", "B", "b", "C", "c" };
+            list.Up("b");
+            Assert.Equal(new[] { "a", "b", "B", "C", "c" }, list.List);
+            list.Down("c");
+            Assert.Equal(new[] { "a", "b", "B", "C", "c" }, list.List);
         }
 
         [Fact]

@@ -79,11 +79,12 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
             }
             List<string> moved = new List<string>();
             int selectedIndex = -1;
-            // The selected item is pulled out and its old index noted; the rest keep their order.
+            // The selected item, matched exactly so that values differing only by case stay, is
+            // pulled out and its old index noted; the rest keep their order.
             for (int i = 0; i < mView.List.Length; i++)
             {
                 string item = mView.List[i];
-                if (item.Equals(selected, StringComparison.CurrentCultureIgnoreCase))
+                if (item.Equals(selected, StringComparison.Ordinal))
                 {
                     selectedIndex = i;
                 }
@@ -117,7 +118,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
             for (int i = 0; i < mView.List.Length; i++)
             {
                 string item = mView.List[i];
-                if (item.Equals(selected, StringComparison.CurrentCultureIgnoreCase))
+                if (item.Equals(selected, StringComparison.Ordinal))
                 {
                     selectedIndex = i;
                 }

@@ -192,10 +192,11 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
         }
         private double CalculateSumOfChildren(WorkItem[] relatedWorkItems, string fieldName)
         {
-            // A child whose state is in the excluded list adds nothing, for example children at 3,
-            // 5 and 2 hours where the 2-hour one is excluded give 8.
+            // A child whose state is in the excluded list, or whose type lacks the field, adds
+            // nothing, for example children at 3, 5 and 2 hours where the 2-hour one is excluded
+            // give 8.
             var sum = relatedWorkItems.
-                      Where(w => !mExcludedStates.Contains(w.State) && w.Fields[fieldName] != null).
+                      Where(w => !mExcludedStates.Contains(w.State) && w.Fields.Contains(fieldName)).
                       Select<WorkItem, double>(w => Convert.ToDouble(w.Fields[fieldName].Value));
 
             return sum.Sum();

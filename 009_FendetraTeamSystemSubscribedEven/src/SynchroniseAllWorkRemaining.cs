@@ -27,9 +27,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
 
         private bool IsSubscribed
         {
-            // Action is the only subscription checked here; ExceptionAction is raised under the
-            // same check, so a caller that subscribes to Action should also subscribe to
-            // ExceptionAction.
+            // Action is the only subscription checked here; ExceptionAction is raised only when
+            // it has a subscriber of its own.
             get { return ActionImplementation != null; }
         }
 
@@ -66,7 +65,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
             {
                 // An error is reported here as well as in DoWork, because DoWork rethrows and the
                 // BackgroundWorker passes the same exception on as e.Error.
-                if (e.Error != null)
+                if (e.Error != null && ExceptionActionImplementation != null)
                 {
                     ExceptionActionImplementation(this, new ExceptionActionEventArgs(e.Error));
                 }
@@ -85,9 +84,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
 
         private void mBGWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // This is set on the worker thread, so a second Process call made just after
-            // RunWorkerAsync can still see false; RunWorkerAsync itself throws if the worker is
-            // already busy.
+            // Process has set this already, before RunWorkerAsync, so a second Process call made
+            // straight after sees the run.
             mIsRunning = true;
             try
             {
@@ -143,7 +141,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
             }
             catch (Exception ex)
             {
-                if (IsSubscribed)
+                if (ExceptionActionImplementation != null)
                 {
                     ExceptionActionImplementation(this, new ExceptionActionEventArgs(ex));
                 }
@@ -185,6 +183,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
                 return;
             }
 
+            mIsRunning = true;
             mBGWorker.RunWorkerAsync(tfsEvent);
         }
         private bool IsCorrectType(object eventSource)

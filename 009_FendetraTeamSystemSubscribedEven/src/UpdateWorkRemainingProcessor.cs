@@ -191,7 +191,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
                         { 
                             // One failing former link does not stop the others or the
                             // current-parent update.
-                            if (IsSubscribed())
+                            if (ExceptionActionImplementation != null)
                             {
                                 ExceptionActionImplementation(this, new ExceptionActionEventArgs(ex));
                             }
@@ -224,9 +224,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
             }
             catch (Exception ex)
             {
-                // With no subscriber the exception is rethrown to the caller; otherwise it is only
-                // reported.
-                if (!IsSubscribed())
+                // With no ExceptionAction subscriber the exception is rethrown to the caller;
+                // otherwise it is only reported.
+                if (ExceptionActionImplementation == null)
                 {
                     throw;
                 }

@@ -47,11 +47,12 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                 Assembly assembly = Assembly.LoadFrom(assemblyPath);
 
                 bool hasPluginsImpimenters = false;
-                // Every type assignable to ITSEventProcessor is instantiated. Abstract types or
-                // types without a parameterless constructor make CreateInstance throw.
+                // Every concrete type assignable to ITSEventProcessor is instantiated; abstract
+                // types and interfaces are passed over. Types without a parameterless constructor
+                // make CreateInstance throw.
                 foreach (Type type in assembly.GetTypes())
                 {
-                    if (typeof(ITSEventProcessor).IsAssignableFrom(type))
+                    if (typeof(ITSEventProcessor).IsAssignableFrom(type) && !type.IsAbstract)
                     {
                         ITSEventProcessor eventProcessor = (ITSEventProcessor)Activator.CreateInstance(type);
 

@@ -280,10 +280,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                 {
                     ex = new Exception(string.Format("Error: Method '{0}' has failed. ErrorMsg(s): {1}", "SaveList", guardMsg));
 
-                    if (IsSubscribed)
+                    if (this.ExceptionAction != null)
                     {
-                       // ExceptionAction is raised only when Action has a subscriber, because
-                       // IsSubscribed checks Action alone.
                        this.ExceptionAction(this, new ExceptionActionEventArgs(ex));
                     }
                     throw ex;
@@ -373,7 +371,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             }
             catch (Exception caughtException)
             {
-                if (IsSubscribed)
+                if (this.ExceptionAction != null)
                 {
                     this.ExceptionAction(this, new ExceptionActionEventArgs(caughtException));
                 }

@@ -69,6 +69,12 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
         /// </summary>
         public Project GetProject(TeamFoundationServer server, string projectName)
         {
+            // As for the filtered projects, a null server gives null.
+            if (server == null)
+            {
+                return null;
+            }
+
             // The filtered result is thrown away, so the only effect here is the extra store
             // lookup.
             GetFilteredProjects(server);

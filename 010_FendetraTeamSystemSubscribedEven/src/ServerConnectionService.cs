@@ -60,8 +60,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                 server = TeamFoundationServerFactory.GetServer(connectionString);
             }
             
-            // The subscriber check is captured before connecting, so the catch follows the same
-            // path as the try.
+            // The Action subscriber check is captured before connecting; a failure is reported
+            // only to an ExceptionAction subscriber, and rethrown when there is none.
             bool hasSubscriber = IsSubscribed;
             try
             {
@@ -75,7 +75,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             catch (Exception ex)
             {
                 server = null;
-                if (!hasSubscriber)
+                if (this.ExceptionAction == null)
                 {
                     throw;
                 }
@@ -89,8 +89,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
         public bool IsValidConnectionDetails(string host, int port)
         {
             bool hasValaidConnectionDetails = true;
-            // The upper bound of 999999 is looser than the real TCP port range.
-            if (port <= 0 || port > 999999)
+            // A port must lie in the TCP port range.
+            if (port <= 0 || port > 65535)
             {
                 hasValaidConnectionDetails =  false;
             }

@@ -64,13 +64,13 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
       {
         if (mState != value)
         {
-          // StateChanged is raised before mState is assigned, so handlers reading State still see
-          // the previous value.
+          // StateChanged is raised after mState is assigned, so handlers reading State see the
+          // new value.
+          mState = value;
           if (StateChanged != null)
           {
             StateChanged(this, new TSEventArgs(this));
           }
-            mState = value;
         }
       }
     }

@@ -121,9 +121,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
       }
       catch (Exception ex)
       {
-        // With Action subscribed the failure is reported and tfs stays null, so the method returns
-        // null instead of throwing.
-        if(IsSubscribed)
+        // With ExceptionAction subscribed the failure is reported and tfs stays null, so the
+        // method returns null instead of throwing.
+        if(ExceptionAction != null)
         {
           ExceptionAction(this, new ExceptionActionEventArgs(ex));
         }

@@ -21,7 +21,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     private readonly Dictionary<Type, ITSEventProcessor> mTSEventProcessors;
     private Thread mWorkerThread;
     private bool mBreak;
-    private bool mRunning;
+    private volatile bool mRunning;
+    private readonly object mRunningLock = new object();
 
     #region Constructor
 
@@ -64,8 +65,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     /// </value>
     private bool IsSubscribed
     {
-      // Only Action is checked, yet ExceptionAction is raised whenever this is true, so a caller
-      // attaching Action must attach ExceptionAction too.
+      // Only Action is checked; ExceptionAction is raised only when it has a handler of its own.
       get { return (Action != null); }
     }
     #endregion
@@ -97,15 +97,19 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     /// </summary>
     public void StartProcess()
     {
-      // IsRunning only turns true once DoWork begins, so two quick StartProcess calls can each
-      // start a thread.
-      if (!IsRunning)
+      // IsRunning turns true here, under the lock, so two quick StartProcess calls start one
+      // thread.
+      lock (mRunningLock)
       {
-        mBreak = false;
-        mWorkerThread = new Thread(DoWork);
-        mWorkerThread.Name = "Team System EventHandler - Worker Thread";
-        mWorkerThread.Start();
-        if (IsSubscribed) Action(this, new ActionEventArgs("Process Started"));
+        if (!IsRunning)
+        {
+          mRunning = true;
+          mBreak = false;
+          mWorkerThread = new Thread(DoWork);
+          mWorkerThread.Name = "Team System EventHandler - Worker Thread";
+          mWorkerThread.Start();
+          if (IsSubscribed) Action(this, new ActionEventArgs("Process Started"));
+        }
       }
     }
 
@@ -159,8 +163,13 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
         if (eventItem != null
             && eventItem.EventSource != null)
         {
-          // Processors are enumerated without taking the registration lock.
-          foreach (ITSEventProcessor eventProcessor in mTSEventProcessors.Values)
+          // Processors are enumerated from a copy taken under the registration lock.
+          List<ITSEventProcessor> eventProcessors;
+          lock (mTSEventProcessors)
+          {
+            eventProcessors = new List<ITSEventProcessor>(mTSEventProcessors.Values);
+          }
+          foreach (ITSEventProcessor eventProcessor in eventProcessors)
           {
             try
             {
@@ -172,7 +181,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
               // the other processors still run for this event.
               Exception szException = new Exception(string.Format("Event processor '{0}' threw an exception", eventProcessor.GetType().FullName), ex);
               // Catch all exceptions
-              if (IsSubscribed)
+              if (ExceptionAction != null)
               {
                 ExceptionAction(this, new ExceptionActionEventArgs(szException));
               }
@@ -201,11 +210,22 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
       
       if (IsSubscribed) Action(this, new ActionEventArgs(string.Format("Event Queue Processor '{0}' Exited.", Thread.CurrentThread.ManagedThreadId)));
 
-      mRunning = false;
+      bool restart;
+      lock (mRunningLock)
+      {
+        // An event enqueued after the loop found the queue empty met a running worker, so its
+        // StartProcess did nothing: unless a stop was asked for, a new worker takes it.
+        restart = !mBreak && mEventQueue.HasQueuedEvents;
+        mRunning = false;
 
-      // mRunning is already false, so this returns immediately apart from raising "Process
-      // Stopped".
-      StopProcess();
+        // mRunning is already false, so this returns immediately apart from raising "Process
+        // Stopped"; under the lock no new worker has started yet for it to stop.
+        StopProcess();
+      }
+      if (restart)
+      {
+        StartProcess();
+      }
     }
 
     #endregion

@@ -14,7 +14,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
 {
     /// <summary>
     /// Applies transition rules to work items linked to the changed item. Errors are raised to the
-    /// Action and ExceptionAction subscribers when there are any; otherwise they are rethrown.
+    /// ExceptionAction subscribers when there are any; otherwise they are rethrown.
     /// </summary>
     public class StateTransitionProcessor : ITSEventProcessor, IActionProducer
     {
@@ -271,8 +271,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
                     // Try save.
                     try
                     {
-                        // Each item is saved separately, so when subscribers exist one failure is
-                        // reported and the rest still save.
+                        // Each item is saved separately, so when ExceptionAction has subscribers one
+                        // failure is reported and the rest still save.
                         tempWi.Save();                        
 
                         // Log work item saved.
@@ -283,8 +283,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
                     }
                     catch (Exception ex)
                     {
-                        // Without subscribers the exception is passed back to the Event Processing.
-                        if (!hasInvocationList)
+                        // Without ExceptionAction subscribers the exception is passed back to the
+                        // Event Processing.
+                        if (this._ExceptionAction == null)
                         {
                             // A bare throw keeps the original stack trace; with no subscribers the
                             // outer catch rethrows it again.
@@ -299,8 +300,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
             }
             catch (Exception ex)
             {
-                // Without subscribers the exception is passed back to the Event Processing.
-                if (!hasInvocationList)
+                // Without ExceptionAction subscribers the exception is passed back to the Event
+                // Processing.
+                if (this._ExceptionAction == null)
                 {
                     throw;
                 }
