@@ -20,6 +20,15 @@ using Xunit;
 
 namespace Fendetra.TeamSystem.Tests
 {
+    /// <summary>A repository whose server can't be reached.</summary>
+    sealed class UnreachableRepository : IWorkItemStoreRepository
+    {
+        public event EventHandler<ActionEventArgs> Action;
+        public event EventHandler<ExceptionActionEventArgs> ExceptionAction;
+        public WorkItemStore GetWorkItemStore(string tfsUri) { throw new WebException("unreachable"); }
+        public WorkItemStore GetWorkItemStore(string tfsUri, string sessionId) { throw new WebException("unreachable"); }
+    }
+
     [CollectionDefinition("EventHandler", DisableParallelization = true)]
     public class EventHandlerCollection
     {
@@ -152,14 +161,6 @@ namespace Fendetra.TeamSystem.Tests
                 Update(url, Events.WorkRemaining(5, 3, 6));
             }
             Assert.Equal("11", StandIn.Field("rules-fieldless", 3, WorkRemaining));
-        }
-
-        sealed class UnreachableRepository : IWorkItemStoreRepository
-        {
-            public event EventHandler<ActionEventArgs> Action;
-            public event EventHandler<ExceptionActionEventArgs> ExceptionAction;
-            public WorkItemStore GetWorkItemStore(string tfsUri) { throw new WebException("unreachable"); }
-            public WorkItemStore GetWorkItemStore(string tfsUri, string sessionId) { throw new WebException("unreachable"); }
         }
 
         [Fact]
@@ -349,6 +350,14 @@ namespace Fendetra.TeamSystem.Tests
             error = Assert.Throws<Exception>(() => lists.SaveList("s", "", "Scrum", "Priority", null));
             Assert.Contains("url cannot be an empty string", error.Message);
             Assert.Contains("list array cannot be a null object", error.Message);
+
+            var unreachable = (IGlobalListService)Internal("GlobalListService", new UnreachableRepository());
+            unreachable.Action += delegate { };
+            var list = new GlobalListDataContainer { ServerUrl = "http://tfs:8080/", SessionId = "s", ProjectName = "Scrum", ListName = "Priority", List = new[] { "High" } };
+            Assert.Throws<WebException>(() => unreachable.SaveLists(new[] { list }));
+            list.ProjectName = "";
+            error = Assert.Throws<Exception>(() => unreachable.SaveLists(new[] { list }));
+            Assert.Contains("'Project Name' cannot be an empty string", error.Message);
         }
 
         [Fact]
