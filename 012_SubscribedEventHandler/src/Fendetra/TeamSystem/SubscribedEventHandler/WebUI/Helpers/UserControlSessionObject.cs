@@ -48,7 +48,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebUI.Helpers
         {
             get
             {
-                Object t = ((Page)HttpContext.Current.Handler).Session;
+                Object t = SessionExists ? (HttpContext.Current.Handler as Page)?.Session : null;
 
                 if (SessionExists)
                 {
