@@ -183,6 +183,28 @@ namespace Fendetra.TeamSystem.Scrum.Common
 
             return wi;
         }
+
+        /// <summary>
+        /// Creates, saves and adds to the collection the work item for sprint number
+        /// <paramref name="nextSprintNum"/>, with its classification node.
+        /// </summary>
+        /// <param name="nextSprintNum">The sprint number.</param>
+        protected CustomWorkItem AddNumberedWorkItem(int nextSprintNum)
+        {
+            // get the iteration path, the work item type name, the number and the
+            // title for the new sprint
+            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
+            // The iteration path is "<project>\Iteration" and the area path "\Sprint n"; for
+            // project P and number 3 these are "P\Iteration" and "\Sprint 3".
+            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
+            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
+            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
+
+            // save
+            newSprintWorkItem.Save();
+            // now add the work item to the collection we already have
+            return this.AddToCollection(newSprintWorkItem);
+        }
         #endregion
     }
 }

@@ -59,20 +59,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // The new number is one more than the highest SprintNumber present, so gaps are not reused;
             // an empty collection gives 1.
             int nextSprintNum = this.GetNextIncrement();
-
-            // get the iteration path, the work item type name, the number and the
-            // title for the new sprint
-            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
-            // The iteration path is "<project>\Iteration" and the area path "\Sprint n"; for
-            // project P and number 3 these are "P\Iteration" and "\Sprint 3".
-            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
-            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
-
-            // save
-            newSprintWorkItem.Save();
-            // now add the work item to the collection we already have
-            SprintBacklogItem newSprint = (SprintBacklogItem)this.AddToCollection(newSprintWorkItem);
+            SprintBacklogItem newSprint = (SprintBacklogItem)this.AddNumberedWorkItem(nextSprintNum);
             // sort the collection
             this.Sort();
             StructureLog.DefaultLog.LogVerboseExit();

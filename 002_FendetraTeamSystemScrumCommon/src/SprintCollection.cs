@@ -79,12 +79,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             StructureLog.DefaultLog.LogVerboseEnter();
             int nextSprintNum = this.GetNextIncrement();
-            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
-            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
-            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
-            newSprintWorkItem.Save();
-            Sprint newSprint = (Sprint)this.AddToCollection(newSprintWorkItem);
+            Sprint newSprint = (Sprint)this.AddNumberedWorkItem(nextSprintNum);
             this.Sort();
             StructureLog.DefaultLog.LogVerboseExit();
             return newSprint;
