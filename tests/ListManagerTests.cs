@@ -194,7 +194,7 @@ namespace Fendetra.TeamSystem.Tests
         }
     }
 
-    /// <summary>The list manager page as the web host serves it, at the address 006's redirect builds.</summary>
+    /// <summary>The list manager page as the web host serves it, at the address the list manager redirect builds.</summary>
     [Collection("Machine")]
     public class ListManagerPageTests
     {

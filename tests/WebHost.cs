@@ -29,7 +29,7 @@ namespace Fendetra.TeamSystem.Tests
             listener.Stop();
             BaseUrl = "http://127.0.0.1:" + port + "/";
             SharePointPort = port + 1;
-            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../012_SubscribedEventHandler/start-web.sh"));
+            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../Fendetra.TeamSystem.SubscribedEventHandler.WebService/start-web.sh"));
             var start = new ProcessStartInfo("setsid", "bash \"" + script + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             start.EnvironmentVariables["RUN_DIR"] = RunDirectory;
             start.EnvironmentVariables.Remove("TFS_STANDIN_DIR");

@@ -1,4 +1,4 @@
-// Stand-in for the report server and the web-service proxy that 004 has for it: the catalog of
+// Stand-in for the report server and the web-service proxy that ReportMigrator has for it: the catalog of
 // the server named by the proxy's Url is kept in $REPORTSERVER_STANDIN_DIR/<host>.xml. Paths are
 // compared without regard to case, as the report server compares them.
 using System;

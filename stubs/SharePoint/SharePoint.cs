@@ -1,5 +1,5 @@
-// Stand-in for SharePoint, the host program of 006: the site of a request, feature receivers
-// and the store of custom web templates, with only the members that 006 calls.
+// Stand-in for SharePoint, the host program of the SharePoint pages (Fendetra.TeamSystem.Scrum.Sharepoint): the site of a request, feature receivers
+// and the store of custom web templates, with only the members that those pages call.
 using System;
 using System.Collections.Generic;
 using System.IO;

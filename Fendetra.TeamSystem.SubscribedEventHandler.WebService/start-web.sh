@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds the web application, lays it out in run/web (markup, web.config, bin/ with every assembly
 # and plug-in) and serves it on 127.0.0.1:PORT (default 8081), at / and at /ScrumForTeamSystem/, with nginx in front of
-# fastcgi-mono-server4; the SharePoint pages of 006 are served as SharePoint serves them, in the
+# fastcgi-mono-server4; the SharePoint pages of Fendetra.TeamSystem.Scrum.Sharepoint are served as SharePoint serves them, in the
 # _layouts of any site, on 127.0.0.1:PORT+1, against the team server stand-in's state in run/tfs (the sample state
 # when there is none yet). The action log is run/EventHandler.log. Stops with Ctrl-C. RUN_DIR
 # puts run/ elsewhere.
@@ -23,11 +23,11 @@ if [ ! -f "$run/tfs/localhost.xml" ]; then
     "$root/stubs/TeamFoundation/sample/localhost.xml" > "$run/tfs/localhost.xml"
 fi
 rm -rf "$web" "$sharepoint"
-dotnet build "$root/012_SubscribedEventHandler" -o "$web/bin" -nologo -v q
-cp -r "$root/012_SubscribedEventHandler/web/." "$web/"
-dotnet build "$root/006_FendetraTeamSystemScrumSharepoin" -o "$sharepoint/bin" -nologo -v q
+dotnet build "$root/Fendetra.TeamSystem.SubscribedEventHandler.WebService" -o "$web/bin" -nologo -v q
+cp -r "$root/Fendetra.TeamSystem.SubscribedEventHandler.WebService/web/." "$web/"
+dotnet build "$root/Fendetra.TeamSystem.Scrum.Sharepoint" -o "$sharepoint/bin" -nologo -v q
 mkdir -p "$sharepoint/_layouts"
-cp "$root/006_FendetraTeamSystemScrumSharepoin/layouts/"* "$sharepoint/_layouts/"
+cp "$root/Fendetra.TeamSystem.Scrum.Sharepoint/layouts/"* "$sharepoint/_layouts/"
 cat > "$run/nginx/nginx.conf" <<CONF
 daemon off;
 worker_processes 1;
@@ -44,7 +44,7 @@ http {
   server {
     listen 127.0.0.1:$port;
     root $web;
-    # The same application also under /ScrumForTeamSystem/, the address 006's redirect builds.
+    # The same application also under /ScrumForTeamSystem/, the address the list manager redirect builds.
     location ~ ^(/ScrumForTeamSystem)?(/.*)\$ {
       fastcgi_pass 127.0.0.1:$fcgi_port;
       include /etc/nginx/fastcgi_params;
