@@ -194,11 +194,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // get the iteration path, the work item type name, the number and the
             // title for the new sprint
             String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
-            // The iteration path is "<project>\Iteration" and the area path "\Sprint n"; for
+            // The iteration path is "<project>\Iteration" and the sprint path "\Sprint n"; for
             // project P and number 3 these are "P\Iteration" and "\Sprint 3".
             String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
-            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, areaPath, new object[] { nextSprintNum });
+            String sprintPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
+            WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, sprintPath, new object[] { nextSprintNum });
 
             // save
             newSprintWorkItem.Save();

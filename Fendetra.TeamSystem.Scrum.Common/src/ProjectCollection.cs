@@ -30,7 +30,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
                 // check the name
                 StructureLog.DefaultLog.LogError("ProjectCollection constructor", "project name = " + (tfsProject.Name == null ? "Null" : tfsProject.Name));
                 // check the object
-                StructureLog.DefaultLog.LogError("ProjectCollection constructor", (object)tfsProject == null ? "Is null" : "Not null");
+                StructureLog.DefaultLog.LogError("ProjectCollection constructor", tfsProject == null ? "Is null" : "Not null");
                 // write out if this is a scrum project
                 StructureLog.DefaultLog.LogError("ProjectCollection constructor", this.IsScrumProject(tfsProject) == true ? "Is Scrum" : "Not Scrum");
                 // create the project if it is a Scrum Project

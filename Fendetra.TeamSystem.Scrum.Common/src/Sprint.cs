@@ -19,7 +19,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         private int number;
         private string state;
         private DateTime? startDate;
-        private string interationPath;
+        private string iterationPath;
         private string currentStatus;
 
 
@@ -111,7 +111,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // Reads straight from the work item rather than from the stored copy, so it shows the
             // last value written through the setter.
             get { return this.WorkItem.IterationPath; }
-            set { this.interationPath = value; this.SetField("System.IterationPath", value); }
+            set { this.iterationPath = value; this.SetField("System.IterationPath", value); }
         }
 
         /// <summary>

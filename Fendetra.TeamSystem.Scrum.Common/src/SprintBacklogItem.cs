@@ -153,27 +153,27 @@ namespace Fendetra.TeamSystem.Scrum.Common
                 {
                     // Fetches the full work item, because the link carries only the related item's
                     // id and not its type.
-                    WorkItem realThing = this.Project.Server.WorkItemStore.GetWorkItem(relatedLink.RelatedWorkItemId);
+                    WorkItem relatedItem = this.Project.Server.WorkItemStore.GetWorkItem(relatedLink.RelatedWorkItemId);
 
-                    if (this.IsParentItemName(realThing.Type.Name))
+                    if (this.IsParentItemName(relatedItem.Type.Name))
                     {
                         // we have the Parent so return it.
-                        parent = new ProductBacklogItem(this.Project,realThing);
+                        parent = new ProductBacklogItem(this.Project,relatedItem);
                         break;
                     }
                 }
             }
         }
 
-        private bool IsParentItemName(string objectName)
+        private bool IsParentItemName(string typeName)
         {
             // The comparison is exact and case-sensitive, so only these two type names count as a
             // parent.
-            if (objectName.Equals("Product Backlog Item"))
+            if (typeName.Equals("Product Backlog Item"))
             {
                 return true;
             }
-            if (objectName.Equals("Product Backlog Item - Bug"))
+            if (typeName.Equals("Product Backlog Item - Bug"))
             {
                 return true;
             }

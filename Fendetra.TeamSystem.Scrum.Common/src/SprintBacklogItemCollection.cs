@@ -59,12 +59,12 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // The new number is one more than the highest SprintNumber present, so gaps are not reused;
             // an empty collection gives 1.
             int nextSprintNum = this.GetNextIncrement();
-            SprintBacklogItem newSprint = (SprintBacklogItem)this.AddNumberedWorkItem(nextSprintNum);
+            SprintBacklogItem newSprintBacklogItem = (SprintBacklogItem)this.AddNumberedWorkItem(nextSprintNum);
             // sort the collection
             this.Sort();
             StructureLog.DefaultLog.LogVerboseExit();
-            // return the new sprint
-            return newSprint;
+            // return the new sprint backlog item
+            return newSprintBacklogItem;
         }
 
         /// <summary>
@@ -92,10 +92,10 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             StructureLog.DefaultLog.LogVerboseEnter();
             // Each result row of the base query becomes a SprintBacklogItem and is appended here.
-            SprintBacklogItem dr = new SprintBacklogItem(this.Project, workItem);
-            this.Add(dr);
+            SprintBacklogItem sprintBacklogItem = new SprintBacklogItem(this.Project, workItem);
+            this.Add(sprintBacklogItem);
             StructureLog.DefaultLog.LogVerboseExit();
-            return dr;
+            return sprintBacklogItem;
         }
 
         public SprintBacklogItem FindById(int id)

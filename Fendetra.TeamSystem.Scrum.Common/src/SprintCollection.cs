@@ -47,18 +47,17 @@ namespace Fendetra.TeamSystem.Scrum.Common
 
         /// <summary>
         /// Gives the sprint a path one past the highest number, for example "P\Iteration\Sprint 4"
-        /// when the highest is 3, then saves. The title built here is not used.
+        /// when the highest is 3, then saves.
         /// </summary>
         public void CreateIterationPath(Sprint sprint)
         {
             // The increment is taken from the sprints currently loaded; a sprint saved elsewhere
             // since loading is not counted.
             int nextIncrement = this.GetNextIncrement();
-            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextIncrement.ToString(CultureInfo.InvariantCulture));
             String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String areaPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextIncrement);
+            String sprintPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextIncrement);
 
-            sprint.IterationPath = iterationPath + areaPath;
+            sprint.IterationPath = iterationPath + sprintPath;
 
             // save
             sprint.Save();

@@ -62,12 +62,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
 
             // EventLogWriter logs through DefaultLog during its own setup, while defaultLog exists
             // but has no writer yet.
-            ILogWriter messageWriter = new EventLogWriter("Scrum for Team System");
-            defaultLog.MessageWriter = messageWriter;
+            defaultLog.MessageWriter = new EventLogWriter("Scrum for Team System");
 
             // Registered once for the whole AppDomain; an unhandled exception is logged before the
             // process ends.
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyHandler);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
         }
 
         public StructureLog(string switchName, string switchDescription)
@@ -305,7 +304,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             return msg;
         }
 
-        private static void MyHandler(object sender, UnhandledExceptionEventArgs args)
+        private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs args)
         {
             // ExceptionObject need not be an Exception; in that case this cast throws.
             Exception ex = (Exception)args.ExceptionObject;
