@@ -193,11 +193,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             // get the iteration path, the work item type name, the number and the
             // title for the new sprint
-            String title = String.Format(CultureInfo.InvariantCulture, "Sprint {0}", nextSprintNum.ToString(CultureInfo.InvariantCulture));
+            String title = String.Format(CultureInfo.InvariantCulture, Constants.SprintNameTemplate, nextSprintNum.ToString(CultureInfo.InvariantCulture));
             // The iteration path is "<project>\Iteration" and the sprint path "\Sprint n"; for
             // project P and number 3 these are "P\Iteration" and "\Sprint 3".
-            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String sprintPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextSprintNum);
+            String iterationPath = String.Format(CultureInfo.InvariantCulture, Constants.SprintPathTemplate, this.Project.Name);
+            String sprintPath = String.Format(CultureInfo.InvariantCulture, Constants.SprintIterationPathTemplate, nextSprintNum);
             WorkItem newSprintWorkItem = this.AddWorkItem(title, iterationPath, sprintPath, new object[] { nextSprintNum });
 
             // save

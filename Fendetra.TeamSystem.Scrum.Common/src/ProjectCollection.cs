@@ -55,10 +55,10 @@ namespace Fendetra.TeamSystem.Scrum.Common
             {
                 switch (workItemType.Name)
                 {
-                    case "Product Backlog Item":
-                    case "Sprint":
-                    case "Sprint Backlog Item":
-                    case "Sprint Retrospective Item":
+                    case Constants.ProductBacklogItem:
+                    case Constants.Sprint:
+                    case Constants.SprintBacklogItem:
+                    case Constants.SprintRetrospectiveItem:
                         matches += 1;
                         break;
                     default:

@@ -30,7 +30,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public int Capacity
         {
             get { return this.capacity; }
-            set { this.capacity = value; this.SetField("Fendetra.VSTS.Scrum.Capacity", value); }
+            set { this.capacity = value; this.SetField(Constants.WitFields.Capacity, value); }
         }
         /// <summary>
         /// Gets or sets the status.
@@ -41,7 +41,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             get { return this.currentStatus; }
             // Reads the state when loaded and writes the same field as State, but each property
             // keeps its own copy, so after one is set the other can disagree with the work item.
-            set { this.currentStatus = value; this.SetField("System.State", value); }
+            set { this.currentStatus = value; this.SetField(Constants.WitFields.CurrentStatus, value); }
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public string Description
         {
             get { return this.description; }
-            set { this.description = value; this.SetField("System.Description", value); }
+            set { this.description = value; this.SetField(Constants.WitFields.Description, value); }
         }
         /// <summary>
         /// Gets or sets the end date.
@@ -67,11 +67,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
                 // null nullable.
                 if (value != null)
                 {
-                    this.SetField("Fendetra.VSTS.Scrum.SprintEnd", value.Value);
+                    this.SetField(Constants.WitFields.SprintEndDate, value.Value);
                 }
                 else
                 {
-                    this.SetField("Fendetra.VSTS.Scrum.SprintEnd", null);
+                    this.SetField(Constants.WitFields.SprintEndDate, null);
                 }
 
             }
@@ -98,7 +98,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public String State
         {
             get { return this.state; }
-            set { this.state = value; this.SetField("System.State", value); }
+            set { this.state = value; this.SetField(Constants.WitFields.CurrentStatus, value); }
         }
 
 
@@ -111,7 +111,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // Reads straight from the work item rather than from the stored copy, so it shows the
             // last value written through the setter.
             get { return this.WorkItem.IterationPath; }
-            set { this.iterationPath = value; this.SetField("System.IterationPath", value); }
+            set { this.iterationPath = value; this.SetField(Constants.WitFields.IterationPath, value); }
         }
 
         /// <summary>
@@ -126,11 +126,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
                 this.startDate = value;
                 if (value != null)
                 {
-                    this.SetField("Fendetra.VSTS.Scrum.SprintStart", value.Value);
+                    this.SetField(Constants.WitFields.SprintStartDate, value.Value);
                 }
                 else
                 {
-                    this.SetField("Fendetra.VSTS.Scrum.SprintStart", null);
+                    this.SetField(Constants.WitFields.SprintStartDate, null);
                 }
             }
         }
@@ -151,25 +151,25 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <summary>
         /// Initializes a new instance of the <see cref="Sprint"/> class.
         /// </summary>
-        public Sprint() : base("Sprint")
+        public Sprint() : base(Constants.Sprint)
         {
             StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
         }
 
         internal Sprint(Project project, WorkItem workItem)
-            : base(project, workItem, "Sprint")
+            : base(project, workItem, Constants.Sprint)
         {
             StructureLog.DefaultLog.LogVerboseEnter();
 
-            this.capacity = GetFieldAsInt("Fendetra.VSTS.Scrum.Capacity");
-            this.description = GetFieldAsString("System.Description");
-            this.state = GetFieldAsString("System.State");
+            this.capacity = GetFieldAsInt(Constants.WitFields.Capacity);
+            this.description = GetFieldAsString(Constants.WitFields.Description);
+            this.state = GetFieldAsString(Constants.WitFields.CurrentStatus);
             this.currentStatus = this.state;
             // The number is read from the field; sorting, lookups and numbering in the collections
             // all depend on it.
-            this.number = GetFieldAsInt("Fendetra.VSTS.Scrum.SprintNumber");
-            this.startDate = GetFieldAsDateTime("Fendetra.VSTS.Scrum.SprintStart");
-            this.endDate = GetFieldAsDateTime("Fendetra.VSTS.Scrum.SprintEnd");
+            this.number = GetFieldAsInt(Constants.WitFields.SprintNumber);
+            this.startDate = GetFieldAsDateTime(Constants.WitFields.SprintStartDate);
+            this.endDate = GetFieldAsDateTime(Constants.WitFields.SprintEndDate);
             
             StructureLog.DefaultLog.LogVerboseExit();
         }

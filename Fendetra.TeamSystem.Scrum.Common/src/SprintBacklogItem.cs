@@ -37,7 +37,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public string Description
         {
             get { return this.description; }
-            set { this.description = value; this.SetField("System.Description", value); }
+            set { this.description = value; this.SetField(Constants.WitFields.Description, value); }
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public String BacklogItemType
         {
             get { return this.backlogItemType; }
-            set { this.backlogItemType = value; this.SetField("Fendetra.VSTS.Scrum.SprintBacklogItemType", value); }
+            set { this.backlogItemType = value; this.SetField(Constants.WitFields.SprintBacklogItemType, value); }
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public String OwnedBy
         {
             get { return this.ownedBy; }
-            set { this.ownedBy = value; this.SetField("System.AssignedTo", value); }
+            set { this.ownedBy = value; this.SetField(Constants.WitFields.OwnedBy, value); }
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public int EstimatedEffort
         {
             get { return this.estimatedEffort; }
-            set { this.estimatedEffort = value; this.SetField("Fendetra.VSTS.Scrum.EstimatedEffort", value); }
+            set { this.estimatedEffort = value; this.SetField(Constants.WitFields.EstimatedEffort, value); }
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public int WorkRemaining
         {
             get { return this.workRemaining; }
-            set { this.workRemaining = value; this.SetField("Fendetra.VSTS.Scrum.WorkRemaining", value); }
+            set { this.workRemaining = value; this.SetField(Constants.WitFields.WorkRemaining, value); }
         }
 
         /// <summary>
@@ -102,13 +102,13 @@ namespace Fendetra.TeamSystem.Scrum.Common
         public String State
         {
             get { return this.state; }
-            set { this.state = value; this.SetField("System.State", value); }
+            set { this.state = value; this.SetField(Constants.WitFields.CurrentStatus, value); }
         }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SprintBacklogItem"/> class.
         /// </summary>
-        public SprintBacklogItem() : base("Sprint Backlog Item")
+        public SprintBacklogItem() : base(Constants.SprintBacklogItem)
         {
             StructureLog.DefaultLog.LogWarning("Default constructor called. Only use for XML serialisation");
         }
@@ -117,20 +117,20 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// Reads every field from the work item once; the properties then serve these copies, and
         /// their setters write through to the work item as well.
         /// </summary>
-        internal SprintBacklogItem(Project project, WorkItem workItem) : base(project, workItem, "Sprint Backlog Item")
+        internal SprintBacklogItem(Project project, WorkItem workItem) : base(project, workItem, Constants.SprintBacklogItem)
         {
             StructureLog.DefaultLog.LogVerboseEnter();
 
             // gets the properties
-            this.ownedBy = GetFieldAsString("System.AssignedTo");
-            this.backlogItemType = GetFieldAsString("Fendetra.VSTS.Scrum.SprintBacklogItemType");
-            this.estimatedEffort = GetFieldAsInt("Fendetra.VSTS.Scrum.EstimatedEffort");
-            this.workRemaining = GetFieldAsInt("Fendetra.VSTS.Scrum.WorkRemaining");
-            this.description = GetFieldAsString("System.Description");
-            this.state = GetFieldAsString("System.State");
+            this.ownedBy = GetFieldAsString(Constants.WitFields.OwnedBy);
+            this.backlogItemType = GetFieldAsString(Constants.WitFields.SprintBacklogItemType);
+            this.estimatedEffort = GetFieldAsInt(Constants.WitFields.EstimatedEffort);
+            this.workRemaining = GetFieldAsInt(Constants.WitFields.WorkRemaining);
+            this.description = GetFieldAsString(Constants.WitFields.Description);
+            this.state = GetFieldAsString(Constants.WitFields.CurrentStatus);
 
             // Returns the sprint number for that SBI
-            this.sprintNumber = GetFieldAsInt("Fendetra.VSTS.Scrum.SprintNumber");
+            this.sprintNumber = GetFieldAsInt(Constants.WitFields.SprintNumber);
 
             // Looking up the parent costs one server fetch per related link until a parent type is
             // found.
@@ -169,11 +169,11 @@ namespace Fendetra.TeamSystem.Scrum.Common
         {
             // The comparison is exact and case-sensitive, so only these two type names count as a
             // parent.
-            if (typeName.Equals("Product Backlog Item"))
+            if (typeName.Equals(Constants.ProductBacklogItem))
             {
                 return true;
             }
-            if (typeName.Equals("Product Backlog Item - Bug"))
+            if (typeName.Equals(Constants.ProductBacklogItemBug))
             {
                 return true;
             }

@@ -25,10 +25,10 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <param name="project">The project.</param>
         internal SprintBacklogItemCollection(Project project)
             : base(project,
-            "Sprint Backlog Item",
+            Constants.SprintBacklogItem,
             String.Format(
             CultureInfo.InvariantCulture,
-            "Select ID, Title from WorkItems where [System.TeamProject] = '{0}' and [System.WorkItemType] = 'Sprint Backlog Item'",
+            Constants.QueryAllSprintBacklogItems,
             (project.Name ?? String.Empty).Replace("'", "''")))
         {
             StructureLog.DefaultLog.LogVerboseEnter();
@@ -40,7 +40,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// Wraps items that are already loaded without running a query.
         /// </summary>
         private SprintBacklogItemCollection(Project project, List<CustomWorkItem> sprintBacklogItems)
-           : base(project, "Sprint Backlog Item") 
+           : base(project, Constants.SprintBacklogItem) 
         {
             sprintBacklogItems.ForEach(delegate(CustomWorkItem sprintBacklogItem)
             {

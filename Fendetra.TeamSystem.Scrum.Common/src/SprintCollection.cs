@@ -25,10 +25,10 @@ namespace Fendetra.TeamSystem.Scrum.Common
         /// <param name="project">The project.</param>
         internal SprintCollection(Project project)
             : base(project,
-            "Sprint",
+            Constants.Sprint,
             String.Format(
             CultureInfo.InvariantCulture,
-            "Select ID, Title from WorkItems where [System.TeamProject] = '{0}' and [System.WorkItemType] = 'Sprint'",
+            Constants.QueryAllSprints,
             (project.Name ?? String.Empty).Replace("'", "''")))
         {
             StructureLog.DefaultLog.LogVerboseEnter();
@@ -37,7 +37,7 @@ namespace Fendetra.TeamSystem.Scrum.Common
         }
 
         private SprintCollection(Project project, List<CustomWorkItem> sprints)
-            : base(project, "Sprint") 
+            : base(project, Constants.Sprint) 
         {
             sprints.ForEach(delegate(CustomWorkItem sprint)
             {
@@ -54,8 +54,8 @@ namespace Fendetra.TeamSystem.Scrum.Common
             // The increment is taken from the sprints currently loaded; a sprint saved elsewhere
             // since loading is not counted.
             int nextIncrement = this.GetNextIncrement();
-            String iterationPath = String.Format(CultureInfo.InvariantCulture, "{0}\\Iteration", this.Project.Name);
-            String sprintPath = String.Format(CultureInfo.InvariantCulture, "\\Sprint {0}", nextIncrement);
+            String iterationPath = String.Format(CultureInfo.InvariantCulture, Constants.SprintPathTemplate, this.Project.Name);
+            String sprintPath = String.Format(CultureInfo.InvariantCulture, Constants.SprintIterationPathTemplate, nextIncrement);
 
             sprint.IterationPath = iterationPath + sprintPath;
 
