@@ -11,7 +11,7 @@ namespace CreateEventSource
             if ((args != null) && (args.Length > 0))
             {
                 var elNew = new EventLog("Application");
-                string sEventSource = args[0].ToString();
+                string sEventSource = args[0];
                 elNew.Source = sEventSource;
                 // When the source already exists nothing is created or written and nothing is
                 // printed, so a rerun with the same name exits silently.

@@ -42,7 +42,7 @@ namespace Fendetra.TeamSystem.Scrum.Metrics
             {
                 if (show)
                 {
-                    lastData = (double)val.Value;
+                    lastData = val.Value;
                     dailyCapacity = this.CalculateDailyCapacity(includeWeekends, capacity, sprintStart, sprintEnd);
                     return lastData;
                 }

@@ -127,7 +127,7 @@ namespace Fendetra.TeamSystem.Scrum.Metrics
                 total += (double)data[i];
             }
 
-            return (double)total / (double)count;
+            return total / count;
         }
 
         private double VarianceOfX(double xmean)
@@ -152,7 +152,7 @@ namespace Fendetra.TeamSystem.Scrum.Metrics
                 total += xval * yval;
             }
 
-            return (double)total / count;
+            return total / count;
         }
     }
 
