@@ -468,10 +468,10 @@ namespace Fendetra.TeamSystem.Scrum.ReportMigrator
             if (folderName.IndexOf(@"/") > 0)
             {
                 int split = folderName.IndexOf(@"/");
-                string p1 = folderName.Substring(0, split);
-                string p2 = folderName.Substring(split + 1);
-                CreateRSFolder(rsService, p1, parent, properties);
-                CreateRSFolder(rsService, p2, parent + "/" + p1, properties);
+                string firstFolder = folderName.Substring(0, split);
+                string remainingPath = folderName.Substring(split + 1);
+                CreateRSFolder(rsService, firstFolder, parent, properties);
+                CreateRSFolder(rsService, remainingPath, parent + "/" + firstFolder, properties);
             }
             else
             {
