@@ -73,7 +73,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 						if(DetailSuccess)
 						{
 							//Redirect to the List Manager app and include all the necessarry info.
-							bool usingStandardScheme = tfsServerUri.Scheme.Equals(SSL_SCHEME, System.StringComparison.CurrentCultureIgnoreCase);
+							bool usingSslScheme = tfsServerUri.Scheme.Equals(SSL_SCHEME, System.StringComparison.CurrentCultureIgnoreCase);
 							string redirectUri = string.Format("{0}://{1}/{2}/GlobalListManagerNoSelector.aspx?server={3}&port={4}&project={5}&ssl={6}",
 								eventServiceUri.Scheme,
 								eventServiceUri.Host,
@@ -81,7 +81,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 								HttpUtility.UrlEncode(tfsServerUri.Host),
 								HttpUtility.UrlEncode(tfsServerUri.Port.ToString()),
 								HttpUtility.UrlEncode(projectUrl),
-								HttpUtility.UrlEncode(usingStandardScheme.ToString()));
+								HttpUtility.UrlEncode(usingSslScheme.ToString()));
 
 							// Passing false lets the page finish instead of aborting the thread,
 							// which would otherwise land in the catch below as a
@@ -175,7 +175,7 @@ namespace Fendetra.TeamSystem.Scrum.Sharepoint.Pages
 				{
 					if(key != null)
 					{
-						((IDisposable)key).Dispose();
+						key.Dispose();
 					}
 				}
 			}
