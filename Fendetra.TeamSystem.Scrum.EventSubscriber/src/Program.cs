@@ -219,14 +219,14 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
 
         private void RemoveRegKey()
         {
-            RegistryKey hkcu = Registry.LocalMachine;
+            RegistryKey hklm = Registry.LocalMachine;
 
             try
             {
                 // The parent key is deleted after its child, and only while it is empty; an
                 // ArgumentException from a key that is already gone is ignored.
-                hkcu.DeleteSubKeyTree(@"SOFTWARE\Fendetra\Agile Software Development with Scrum\EventSubscriptions");
-                hkcu.DeleteSubKey(@"SOFTWARE\Fendetra\Agile Software Development with Scrum");
+                hklm.DeleteSubKeyTree(InstallationPathRegKey);
+                hklm.DeleteSubKey(@"SOFTWARE\Fendetra\Agile Software Development with Scrum");
             }
             catch (System.ArgumentException)
             {
