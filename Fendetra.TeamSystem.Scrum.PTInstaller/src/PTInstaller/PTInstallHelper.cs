@@ -19,8 +19,7 @@ namespace Fendetra.TeamSystem.Scrum.PTInstaller
 		{
 			MetaData metaData = TemplateMetaData(methodologyTemplateFile);
 			Microsoft.TeamFoundation.Client.TeamFoundationServer tfs = new Microsoft.TeamFoundation.Client.TeamFoundationServer(System.Environment.MachineName, System.Net.CredentialCache.DefaultCredentials);
-			object obj = tfs.GetService(typeof(Microsoft.TeamFoundation.Server.IProcessTemplates));
-			Microsoft.TeamFoundation.Server.IProcessTemplates pt = (Microsoft.TeamFoundation.Server.IProcessTemplates) obj;			
+			Microsoft.TeamFoundation.Server.IProcessTemplates pt = (Microsoft.TeamFoundation.Server.IProcessTemplates) tfs.GetService(typeof(Microsoft.TeamFoundation.Server.IProcessTemplates));
 			// The template is registered under the name and description read from the XML, with
 			// the whole metadata element passed as its metadata.
 			pt.AddUpdateTemplate(metaData.Name, metaData.Description, metaData.OuterXML, "1", methodologyZIPFile);
@@ -34,21 +33,20 @@ namespace Fendetra.TeamSystem.Scrum.PTInstaller
 		{
 			MetaData metaData = TemplateMetaData(methodologyTemplateFile);
 			Microsoft.TeamFoundation.Client.TeamFoundationServer tfs = new Microsoft.TeamFoundation.Client.TeamFoundationServer(System.Environment.MachineName, System.Net.CredentialCache.DefaultCredentials);
-			object obj = tfs.GetService(typeof(Microsoft.TeamFoundation.Server.IProcessTemplates));
-			Microsoft.TeamFoundation.Server.IProcessTemplates pt = (Microsoft.TeamFoundation.Server.IProcessTemplates) obj;			
+			Microsoft.TeamFoundation.Server.IProcessTemplates pt = (Microsoft.TeamFoundation.Server.IProcessTemplates) tfs.GetService(typeof(Microsoft.TeamFoundation.Server.IProcessTemplates));
 			// The template is found by the name in the XML file, so uninstalling needs the same
 			// file, or one with the same name, as was used to install.
-			int version = pt.GetTemplateIndex(metaData.Name);
+			int templateIndex = pt.GetTemplateIndex(metaData.Name);
 			// A negative index means no template with that name exists; this is reported as an
 			// error instead of deleting anything.
-			if (version < 0)
+			if (templateIndex < 0)
 			{
 				string error = String.Format("Process Template {0} cannot be found and therefore cannot be uninstalled", metaData.Name);
 				throw new Exception(error);	
 			}
 			else
 			{
-				pt.DeleteTemplate(version);
+				pt.DeleteTemplate(templateIndex);
 			}
 		}
 		/// <summary>
@@ -112,10 +110,8 @@ namespace Fendetra.TeamSystem.Scrum.PTInstaller
 			}
 			else
 			{
-				System.IO.FileNotFoundException ex =
-					new System.IO.FileNotFoundException("Methodology Template File not found",
-						methodologyTemplateFile);		
-				throw ex;
+				throw new System.IO.FileNotFoundException("Methodology Template File not found",
+						methodologyTemplateFile);
 			}
 			
 		}

@@ -22,17 +22,17 @@ namespace Fendetra.TeamSystem.Scrum.PTInstaller
 			Console.WriteLine(copyrightMessage);
 			Console.WriteLine();
 			// Check if the correct parameters have been added.
-			if (args.Length == 1 && (args[0].ToString()).EndsWith("/?"))
+			if (args.Length == 1 && args[0].EndsWith("/?"))
 			{
 				Console.WriteLine(usagedescriptionMessage);
 				Console.WriteLine();
 				Console.WriteLine(usageexampleMessage);
 				Console.WriteLine();
 			}
-			else if (args.Length == 2 && (args[0].ToString().ToLower()).EndsWith("/u")) // we're uninstalling the template
+			else if (args.Length == 2 && args[0].ToLower().EndsWith("/u")) // we're uninstalling the template
 			{
 				// make sure the file exists!
-				string filename = args[1].ToString();
+				string filename = args[1];
 				// The existence check happens before any server call, so a wrong path never
 				// reaches the event log and only prints the not-found message.
 				if (System.IO.File.Exists(filename))
@@ -61,11 +61,11 @@ namespace Fendetra.TeamSystem.Scrum.PTInstaller
 					return;
 				}
 			}			
-			else if (args.Length == 3 && (args[0].ToString().ToLower()).EndsWith("/i")) // We're installing the template
+			else if (args.Length == 3 && args[0].ToLower().EndsWith("/i")) // We're installing the template
 			{
 				// make sure the file exists!
-				string methodologyTemplateFile = args[1].ToString();
-				string methodologyZIPFile = args[2].ToString();
+				string methodologyTemplateFile = args[1];
+				string methodologyZIPFile = args[2];
 				// The template file is checked before the zip file, so when both are missing only
 				// the template path is reported.
 				if (System.IO.File.Exists(methodologyTemplateFile))
