@@ -15,7 +15,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
     public class GlobalListPresenter
     {
         private IGlobalListView mView;
-        private IServerConnectionService mServiceConnectionService;
+        private IServerConnectionService mServerConnectionService;
         private IProjectListService mProjectListService;
         private IGlobalListService mGlobalListService;
 
@@ -27,7 +27,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
             mProjectListService = projectListService;
             mProjectListService.ProjectSelected += new EventHandler<ProjectSelectedEventArgs>(mProjectListService_ProjectSelected);
             mGlobalListService = globalListService;
-            mServiceConnectionService = serverConnectionService;
+            mServerConnectionService = serverConnectionService;
             mView = view;
             mView.AddNew += new EventHandler(mView_AddNew);
             mView.MoveDown += new EventHandler(mView_MoveDown);
@@ -59,15 +59,15 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
             }
             // Every item matching the selection, ignoring case in the current culture, is dropped,
             // so values that differ only by case all go at once.
-            List<string> moved = new List<string>();
+            List<string> remaining = new List<string>();
             foreach (string item in mView.List)
             {
                 if (!item.Equals(selected, StringComparison.CurrentCultureIgnoreCase))
                 {
-                    moved.Add(item);
+                    remaining.Add(item);
                 }
             }
-            mView.List = moved.ToArray();
+            mView.List = remaining.ToArray();
         }
 
         void mView_MoveUp(object sender, EventArgs e)

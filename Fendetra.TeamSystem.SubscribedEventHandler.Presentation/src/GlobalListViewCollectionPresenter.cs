@@ -24,12 +24,12 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
         public GlobalListViewCollectionPresenter(IGlobalListContainerView view) : this(view, DependencyResolver.GetImplementation<IGlobalListService>(), DependencyResolver.GetImplementation<IServerConnectionService>(), DependencyResolver.GetImplementation<IProjectListService>())
         { }
 
-        public GlobalListViewCollectionPresenter(IGlobalListContainerView view, IGlobalListService globalListService, IServerConnectionService serverConnectionService, IProjectListService proejctListService)
+        public GlobalListViewCollectionPresenter(IGlobalListContainerView view, IGlobalListService globalListService, IServerConnectionService serverConnectionService, IProjectListService projectListService)
         {
             mGlobalListService = globalListService;
             mServerConnectionService = serverConnectionService;
             mServerConnectionService.ConnectedStateSet += new EventHandler<ConnectionStateChangedEventArgs>(mServerConnectionService_ConnectedStateSet);
-            mProjectListService = proejctListService;
+            mProjectListService = projectListService;
             mView = view;
             mView.Load += new EventHandler(mView_Load);
             mView.SaveLists += new EventHandler(mView_SaveLists);

@@ -14,9 +14,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Presentation
         public ServerConnectionPresenter(IServerConnectionView view) : this(view, DependencyResolver.GetImplementation<IServerConnectionService>())
         { }
 
-        public ServerConnectionPresenter(IServerConnectionView view, IServerConnectionService logonService )
+        public ServerConnectionPresenter(IServerConnectionView view, IServerConnectionService serverConnectionService)
         {
-            mServerConnectionService = logonService;
+            mServerConnectionService = serverConnectionService;
             mView = view;
             mView.Connect += new EventHandler(mView_Connect);
             mView.Load += new EventHandler(mView_Load);
