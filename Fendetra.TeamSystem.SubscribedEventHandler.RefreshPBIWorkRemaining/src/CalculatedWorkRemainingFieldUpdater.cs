@@ -101,7 +101,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
         private string mFilter;
 
     
-        private string mRelatedWorkItemFilter
+        private string RelatedWorkItemFilter
         {
             get
             {
@@ -132,9 +132,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
                    Properties.Settings.Default.ContributingWorkItemTypeNames.Cast<string>().ToArray())
         {
         }
-        public CalculatedFieldUpdater(string[] targetWorkTypeNames, string[] excludedStates, string[] sourceFieldNames, string[] contributingWorkItemTypeNames)
+        public CalculatedFieldUpdater(string[] targetWorkItemTypeNames, string[] excludedStates, string[] sourceFieldNames, string[] contributingWorkItemTypeNames)
         {
-            mTargetWorkItemTypeNames = targetWorkTypeNames;
+            mTargetWorkItemTypeNames = targetWorkItemTypeNames;
             mExcludedStates = excludedStates;
             mSourceFieldNames = sourceFieldNames;
             mContributingItemTypeNames = contributingWorkItemTypeNames;
@@ -152,10 +152,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
 
             foreach (string sourceField in mSourceFieldNames)
             {
-                var field = sourceField;
                 // A field name is skipped when the target's work item type does not define it, so
                 // one configured list can serve several types.
-                if (targetWorkItem.Fields.Cast<Field>().Any(f => f.Name.Equals(field)))
+                if (targetWorkItem.Fields.Cast<Field>().Any(f => f.Name.Equals(sourceField)))
                 {
                     thisCalculatedValue = CalculateSumOfChildren(relatedWorkItems, sourceField);
                     // A null field value converts to 0, so an empty total that is now 0 is not
@@ -203,7 +202,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
         }
         private WorkItem[] GetRelatedWorkItems(WorkItem targetWorkItem)
         {
-            return Helpers.GetRelatedWorkItems(targetWorkItem, mRelatedWorkItemFilter).ToArray();
+            return Helpers.GetRelatedWorkItems(targetWorkItem, RelatedWorkItemFilter).ToArray();
         }
     }
 }

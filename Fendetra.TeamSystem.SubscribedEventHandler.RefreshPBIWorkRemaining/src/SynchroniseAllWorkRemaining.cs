@@ -17,7 +17,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
     /// </summary>
     public class SynchroniseAllWorkRemaining : ITSEventProcessor, IActionProducer
     {
-        private IWorkItemStoreRepository mWorkItemStoreService;
+        private IWorkItemStoreRepository mWorkItemStoreRepository;
         private bool mIsRunning;
         private BackgroundWorker mBGWorker;
         private CalculatedFieldUpdater mUpdater;
@@ -41,7 +41,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
             mTargetWorkItemNames = Properties.Settings.Default.TargetWorkItemTypeNames.Cast<string>().ToArray();
 
 
-            mWorkItemStoreService = workItemStoreRepository;
+            mWorkItemStoreRepository = workItemStoreRepository;
             mUpdater = new CalculatedFieldUpdater();
             mUpdater.WorkItemUpdated += mUpdater_WorkItemUpdated;
 
@@ -102,7 +102,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
                     ActionImplementation(this, new ActionEventArgs(string.Format("Synchronisation Process Started for Team Foundation Server '{0}' project '{1}'", tfsUrl, syncObj.ProjectName)));
                 }
 
-                var wiStore = mWorkItemStoreService.GetWorkItemStore(tfsUrl, jobId);
+                var wiStore = mWorkItemStoreRepository.GetWorkItemStore(tfsUrl, jobId);
                 if (wiStore == null)
                 {
                     // With no store the run ends quietly and RunWorkerCompleted still reports

@@ -33,11 +33,11 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
             :this(Services.DependencyResolver.GetImplementation<IWorkItemStoreRepository>())
         {
         }
-        public UpdateWorkRemainingProcessor(IWorkItemStoreRepository connectionService)
+        public UpdateWorkRemainingProcessor(IWorkItemStoreRepository workItemStoreRepository)
         {
             // Settings are read lazily on the first relevant event rather than in the constructor.
             mIsFirstRun = true;
-            mWorkItemStoreRepository = connectionService;
+            mWorkItemStoreRepository = workItemStoreRepository;
             mUpdater = new CalculatedFieldUpdater();
             mUpdater.WorkItemUpdated += mUpdater_WorkItemUpdated;
         }
@@ -81,8 +81,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.RefreshPBIWorkRemaining
         {
             // Sum fields are looked up by display name in both the integer and string change
             // lists, and must match the names used in CalculatedFieldUpdater.
-            bool result = wicEvent.ChangedFields.IntegerFields.Any(i => mSumFieldNames.Contains(i.Name)) || wicEvent.ChangedFields.StringFields.Any(s => mSumFieldNames.Contains(s.Name));
-            return result;
+            return wicEvent.ChangedFields.IntegerFields.Any(i => mSumFieldNames.Contains(i.Name)) || wicEvent.ChangedFields.StringFields.Any(s => mSumFieldNames.Contains(s.Name));
         }
         private bool RelatedLinksHaveChanged(WorkItemChangedEvent wicEvent)
         {
