@@ -47,7 +47,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                     // Errors go to listeners only when both Action and ExceptionAction have
                     // subscribers; otherwise they propagate to the caller. When handled this way
                     // the method returns default(T).
-                    if (IsSubscribbed)
+                    if (IsSubscribed)
                     {
                         ExceptionAction(this, new ExceptionActionEventArgs(ex));
                     }
@@ -73,7 +73,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             // until 300 seconds pass without a read.
             mCacheManager.Add(cacheId, item, CacheItemPriority.Normal, null, new SlidingTime(TimeSpan.FromSeconds(mCacheDuration)));
 
-            if (IsSubscribbed)
+            if (IsSubscribed)
             {
                 // item.GetType() throws if item is null, so null items cannot be cached while
                 // listeners are attached.
@@ -96,7 +96,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
         #region IActionProducer Implementation
 
-        private bool IsSubscribbed
+        private bool IsSubscribed
         {
             get { return Action != null && ExceptionAction != null; }
         }

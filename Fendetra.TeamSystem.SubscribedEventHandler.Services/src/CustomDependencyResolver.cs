@@ -22,8 +22,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             {
                 // The default resolver is created lazily on first access; assigning Instance
                 // beforehand replaces it, and no locking guards concurrent first access.
-                IDependencyResolver aResolver = mInstance ?? (mInstance = new CustomDependencyResolver());
-                return aResolver;
+                return mInstance ?? (mInstance = new CustomDependencyResolver());
             }
             set { mInstance = value; }
         }

@@ -9,17 +9,17 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     class EventProcessorsLoader
     {
         private readonly IWorkerProcess mWorkerProcess;
-        private readonly IActionLoggingService mActionLoggingervice;
+        private readonly IActionLoggingService mActionLoggingService;
 
         private bool HasValidActionLogService
         {
-            get { return this.mActionLoggingervice != null && this.mActionLoggingervice.HasOutputPath; }
+            get { return this.mActionLoggingService != null && this.mActionLoggingService.HasOutputPath; }
         }
 
         public EventProcessorsLoader(IWorkerProcess workerProcess, IActionLoggingService actionLoggingService)
         {
             this.mWorkerProcess = workerProcess;
-            this.mActionLoggingervice = actionLoggingService;
+            this.mActionLoggingService = actionLoggingService;
         }
 
         public void LoadPluginAssemblies()
@@ -46,7 +46,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
                 Assembly assembly = Assembly.LoadFrom(assemblyPath);
 
-                bool hasPluginsImpimenters = false;
+                bool hasPluginImplementers = false;
                 // Every concrete type assignable to ITSEventProcessor is instantiated; abstract
                 // types and interfaces are passed over. Types without a parameterless constructor
                 // make CreateInstance throw.
@@ -58,7 +58,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
                         mWorkerProcess.RegisterEventProcessor(eventProcessor);
 
-                        hasPluginsImpimenters = true;
+                        hasPluginImplementers = true;
 
                         // A processor is hooked to logging only when it also produces actions and
                         // the logger has an output path.
@@ -66,7 +66,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                         {
                             if (typeof(IActionProducer).IsAssignableFrom(type))
                             {
-                                mActionLoggingervice.RegisterActionCreator((IActionProducer)eventProcessor);
+                                mActionLoggingService.RegisterActionCreator((IActionProducer)eventProcessor);
                             }
                         }
                     }
@@ -74,7 +74,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
                 // An assembly with no processor types fails the load, and assemblies later in the
                 // list are not attempted.
-                if (!hasPluginsImpimenters)
+                if (!hasPluginImplementers)
                 {
                     throw new Exception(string.Format("Unable to load event handler plugin assembly. The specfied assembly '{0}' does not contain any valid '{1}' interface implementor.",assemblyName,typeof(ITSEventProcessor).Name));
                 }

@@ -14,15 +14,15 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     class GlobalListService : IGlobalListService,IActionProducer
     {
         private const string DEFAULT_LIST_ITEM = "<None>";
-        private readonly IWorkItemStoreRepository mWorkItemStoreService;
+        private readonly IWorkItemStoreRepository mWorkItemStoreRepository;
         private string[] mGlobalListNames;
 
         public event EventHandler<ActionEventArgs> Action;
         public event EventHandler<ExceptionActionEventArgs> ExceptionAction;
 
-        public GlobalListService(IWorkItemStoreRepository workItemStoreService)
+        public GlobalListService(IWorkItemStoreRepository workItemStoreRepository)
         {
-            mWorkItemStoreService = workItemStoreService;
+            mWorkItemStoreRepository = workItemStoreRepository;
         }
 
         private bool IsSubscribed
@@ -32,10 +32,8 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
         private XmlDocument LoadGlobalList(string tfsUrl,string sessionId)
         {
-            WorkItemStore wis = mWorkItemStoreService.GetWorkItemStore(tfsUrl, sessionId);
-            XmlDocument globalList = wis.ExportGlobalLists();
-
-            return globalList;
+            WorkItemStore wis = mWorkItemStoreRepository.GetWorkItemStore(tfsUrl, sessionId);
+            return wis.ExportGlobalLists();
         }
 
         private static bool IsGlobalListLoaded(XmlDocument globalListXml)
@@ -107,18 +105,17 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             return sb.ToString();
         }
 
-        private static XmlNodeList GetAllowedValueNodeList(XmlNode xmlDocumnet, string fieldName)
+        private static XmlNodeList GetAllowedValueNodeList(XmlNode xmlDocument, string fieldName)
         {
-            if (xmlDocumnet == null)
+            if (xmlDocument == null)
             {
-                throw new ArgumentNullException("xmlDocumnet");
+                throw new ArgumentNullException("xmlDocument");
             }
 
             // The field name goes into the query inside double quotes without escaping.
-            string xmlNode = string.Format("//FIELD[@name=\"{0}\"]/ALLOWEDVALUES", fieldName);
+            string xpath = string.Format("//FIELD[@name=\"{0}\"]/ALLOWEDVALUES", fieldName);
 
-            XmlNodeList xmlNodeList = xmlDocumnet.SelectNodes(xmlNode);
-            return xmlNodeList;
+            return xmlDocument.SelectNodes(xpath);
         }
 
         private static string[] EnsureListHasDefaultItem(string[] list)
@@ -183,7 +180,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
         public void UpdateAllowedValues(string sessionId, string tfsUrl, string projectName)
         {
-            WorkItemStore wis = mWorkItemStoreService.GetWorkItemStore(tfsUrl, sessionId);
+            WorkItemStore wis = mWorkItemStoreRepository.GetWorkItemStore(tfsUrl, sessionId);
 
             // A missing store or project makes this method return without changing anything and
             // without raising Action.
@@ -359,7 +356,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
                             Action(this, new ActionEventArgs(string.Format("Global List '{0}' updated", globalListNodeName)));
                         }
                     }
-                    WorkItemStore wis = mWorkItemStoreService.GetWorkItemStore(tfsUrl, sessionId);
+                    WorkItemStore wis = mWorkItemStoreRepository.GetWorkItemStore(tfsUrl, sessionId);
                     wis.ImportGlobalLists(globalList.DocumentElement);
 
                     if (IsSubscribed)

@@ -88,19 +88,19 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
 
         public bool IsValidConnectionDetails(string host, int port)
         {
-            bool hasValaidConnectionDetails = true;
+            bool hasValidConnectionDetails = true;
             // A port must lie in the TCP port range.
-            if (port <= 0 || port > 65535)
+            if (port <= 0 || port > IPEndPoint.MaxPort)
             {
-                hasValaidConnectionDetails =  false;
+                hasValidConnectionDetails =  false;
             }
 
             if (string.IsNullOrEmpty(host))
             {
-                hasValaidConnectionDetails = false;
+                hasValidConnectionDetails = false;
             }
 
-            return hasValaidConnectionDetails;
+            return hasValidConnectionDetails;
         }
 
         private static bool HasValidConnectionString(string connectionString)

@@ -63,8 +63,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
     /// <returns></returns>
     public WorkItemStore GetWorkItemStore(string tfsUri, string sessionId)
     {
-      WorkItemStore store = GetWorkItemStore(tfsUri, sessionId, Properties.Settings.Default.CacheWorkItemStores);
-      return store;
+      return GetWorkItemStore(tfsUri, sessionId, Properties.Settings.Default.CacheWorkItemStores);
     }
 
     #endregion

@@ -179,11 +179,11 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.Services
             {
               // The failing processor's type name is wrapped around the original exception, and
               // the other processors still run for this event.
-              Exception szException = new Exception(string.Format("Event processor '{0}' threw an exception", eventProcessor.GetType().FullName), ex);
+              Exception wrappedException = new Exception(string.Format("Event processor '{0}' threw an exception", eventProcessor.GetType().FullName), ex);
               // Catch all exceptions
               if (ExceptionAction != null)
               {
-                ExceptionAction(this, new ExceptionActionEventArgs(szException));
+                ExceptionAction(this, new ExceptionActionEventArgs(wrappedException));
               }
             }
           }
