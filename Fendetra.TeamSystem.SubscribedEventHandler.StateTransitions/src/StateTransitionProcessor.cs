@@ -29,9 +29,9 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
             : this(DependencyResolver.GetImplementation<IWorkItemStoreRepository>())
         { }
 
-        public StateTransitionProcessor(IWorkItemStoreRepository wiStore)
+        public StateTransitionProcessor(IWorkItemStoreRepository workItemStoreRepository)
         {
-            this.mWorkItemStoreRepository = wiStore;
+            this.mWorkItemStoreRepository = workItemStoreRepository;
             this.mRulesRepository = new TransitionRulesRepository();
             this.mExcludedProjects = Properties.Settings.Default.ExcludedProjects.Cast<string>().ToArray();
         }

@@ -124,12 +124,12 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
             }
 
             // Check search paths
-            int c = 0;
+            int attempt = 0;
             // Each pass sets a candidate and loops back to test it; the fourth pass throws once
             // all three candidates are missing.
             while (!File.Exists(newPath))
             {
-                switch (++c)
+                switch (++attempt)
                 {
                     case 1:
                         // Check the relative search path.
@@ -171,7 +171,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions
                               select new Transition(f.ReferenceName, f.OldValue, f.NewValue);
 
             // Get list of rules.
-            var rules = from r in this.RulesCollection.TransactionRules
+            var rules = from r in this.RulesCollection.TransitionRules
                         where r.SourceWorkItemName.Equals(wiTypeName)
                         && transitions.Contains(r.Transition)
                         select r;

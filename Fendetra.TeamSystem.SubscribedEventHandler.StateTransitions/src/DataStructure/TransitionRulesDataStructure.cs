@@ -16,7 +16,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions.DataStruct
     [XmlRootAttribute(Namespace = "http://www.scrumforteamsystem.com", ElementName = "RULES", IsNullable = false)]
     public class TransitionRulesCollection
     {
-        private List<TransitionRule> mTransactionRules;
+        private List<TransitionRule> mTransitionRules;
 
         /// <summary>
         /// The list starts empty so a file with no TRANSITIONRULE elements yields zero rules rather
@@ -24,17 +24,17 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.StateTransitions.DataStruct
         /// </summary>
         public TransitionRulesCollection()
         {
-            this.mTransactionRules = new List<TransitionRule>();
+            this.mTransitionRules = new List<TransitionRule>();
         }
         
         [XmlAttribute(AttributeName = "revision")]
         public DateTime Revision { get; set; }
 
         [XmlElement(ElementName = "TRANSITIONRULE")]
-        public List<TransitionRule> TransactionRules
+        public List<TransitionRule> TransitionRules
         {
-            get { return mTransactionRules; }
-            set { mTransactionRules = value; }
+            get { return mTransitionRules; }
+            set { mTransitionRules = value; }
         }
     }
 
