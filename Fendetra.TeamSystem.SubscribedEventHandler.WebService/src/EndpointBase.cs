@@ -24,7 +24,7 @@ public class EndpointBase : System.Web.Services.WebService
 
     protected T CreateInstance<T>(string serializedType) where T : new()
     {
-        T event_type = new T();
+        T instance = new T();
 
         XmlSerializer typeSerializer = new XmlSerializer(typeof(T));
 
@@ -35,14 +35,14 @@ public class EndpointBase : System.Web.Services.WebService
 
         try
         {
-            event_type = (T)typeSerializer.Deserialize(xmlReader);
+            instance = (T)typeSerializer.Deserialize(xmlReader);
         }
         catch
         {
             throw;
         }
 
-        return event_type;
+        return instance;
     }
     #endregion
 }

@@ -13,9 +13,9 @@ public class WorkItemChangedEndpoint : EndpointBase
                 RequestNamespace="http://schemas.microsoft.com/TeamFoundation/2005/06/Services/Notification/03")]
     public void Notify(string eventXml, string tfsIdentityXml)
     {
-        WorkItemChangedEvent event_type = this.CreateInstance<WorkItemChangedEvent>(eventXml);
+        WorkItemChangedEvent workItemChangedEvent = this.CreateInstance<WorkItemChangedEvent>(eventXml);
         TFSIdentity tfsIdentity = this.CreateInstance<TFSIdentity>(tfsIdentityXml);
 
-        this.TFSEventQueueService.Enqueue(event_type, tfsIdentity);
+        this.TFSEventQueueService.Enqueue(workItemChangedEvent, tfsIdentity);
     }
 }

@@ -20,11 +20,11 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebService
             TFSIdentity tfsIdentity = new TFSIdentity();
             tfsIdentity.Url = teamFoundationServerURL;
 
-            SynchroniseWorkRemainingEvent re = new SynchroniseWorkRemainingEvent();
+            SynchroniseWorkRemainingEvent syncEvent = new SynchroniseWorkRemainingEvent();
 
-            re.ProjectName = projectName;
+            syncEvent.ProjectName = projectName;
 
-            eventQueueService.Enqueue(re, tfsIdentity);
+            eventQueueService.Enqueue(syncEvent, tfsIdentity);
 
         }
     }

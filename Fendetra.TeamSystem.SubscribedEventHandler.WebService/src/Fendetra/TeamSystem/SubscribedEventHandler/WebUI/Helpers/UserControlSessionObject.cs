@@ -22,7 +22,7 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebUI.Helpers
             }
         }
 
-        public bool SessionHasExired
+        public bool SessionHasExpired
         {
             get
             {
@@ -48,8 +48,6 @@ namespace Fendetra.TeamSystem.SubscribedEventHandler.WebUI.Helpers
         {
             get
             {
-                Object t = SessionExists ? (HttpContext.Current.Handler as Page)?.Session : null;
-
                 if (SessionExists)
                 {
                     if (HttpContext.Current.Session[SESSION_ID_STRING] == null)
