@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Fendetra.TeamSystem.Scrum.EventSubscriber;
@@ -53,6 +54,33 @@ namespace Fendetra.TeamSystem.Tests
                 Program.Main(new[] { "/u", "/s", server });
                 Assert.Equal(0, Subscriptions("subscriber-job"));
                 Assert.Null(StoredNumber());
+            }
+        }
+
+        [Fact]
+        public void UninstallBesideARecordedSiteLeavesTheSiteAndEndsAsDone()
+        {
+            const string Site = @"SOFTWARE\Fendetra\Agile Software Development with Scrum\Servers\81\scrum";
+            string server = StandIn.NewServer("subscriber-site");
+            using (new RegistryScope(@"SOFTWARE\Fendetra"))
+            {
+                using (RegistryKey site = Registry.LocalMachine.CreateSubKey(Site))
+                {
+                    site.SetValue("TfsServerUri", server + "/");
+                    site.SetValue("EventServerUri", "http://127.0.0.1/");
+                }
+                Program.Main(Install(server, FilterFile()));
+                Environment.ExitCode = 0;
+
+                Program.Main(new[] { "/u", "/s", server });
+                Assert.Equal(0, Environment.ExitCode);
+                Assert.Equal(0, Subscriptions("subscriber-site"));
+                Assert.Null(StoredNumber());
+                using (RegistryKey site = Registry.LocalMachine.OpenSubKey(Site))
+                {
+                    Assert.Equal(server + "/", site.GetValue("TfsServerUri"));
+                    Assert.Equal("http://127.0.0.1/", site.GetValue("EventServerUri"));
+                }
             }
         }
 

@@ -223,12 +223,16 @@ namespace Fendetra.TeamSystem.Scrum.EventSubscriber
 
             try
             {
-                // The parent key is deleted after its child, and only while it is empty; an
+                // The parent key is deleted after its child, and only while it is empty: a parent
+                // that still holds other keys (such as a recorded site) stays as it is, and an
                 // ArgumentException from a key that is already gone is ignored.
                 hklm.DeleteSubKeyTree(InstallationPathRegKey);
                 hklm.DeleteSubKey(@"SOFTWARE\Fendetra\Agile Software Development with Scrum");
             }
             catch (System.ArgumentException)
+            {
+            }
+            catch (System.InvalidOperationException e) when (!(e is ObjectDisposedException))
             {
             }
         }
